@@ -107,7 +107,7 @@ namespace LanviRia.Classes
 
         public string GetAlnedexDomain()
         {
-            return "http://v3.sender.example";
+            return Properties.Settings.Default.AlnedexDomain;
         }
 
 
@@ -239,7 +239,7 @@ namespace LanviRia.Classes
             }
             try
             {
-                myResponse = myClient.DownloadString("http://www.locator.example/svinfo/alnedex4cobra/" + myFileName);
+                myResponse = myClient.DownloadString(Properties.Settings.Default.LocatorUrl + myFileName);
                 if (myResponse.StartsWith("<!DOCTYPE"))
                 {
                     myResponse = "Fehler - Server nicht auffindbar - falsches Datenformat";

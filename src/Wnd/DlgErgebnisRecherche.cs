@@ -196,20 +196,20 @@ namespace LanviRia.Wnd
             try
             {
                 // Each line is split on ';' and needs at least three fields. A shorter line, or a
-                // non-numeric second field, throws inside the inner try; that entry is reported
-                // and skipped, and the loop goes on.
+                // non-numeric first or second field, throws inside the inner try; that entry is
+                // reported and skipped, and the loop goes on.
                 var entries = logFile.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                 foreach (string entry in entries)
                 {
                     var splitted = entry.Split(new char[] { ';' });
                     try
                     {
-                        var addrID = splitted[0];
+                        int addrID = Convert.ToInt32(splitted[0]);
                         int jobID = Convert.ToInt32(splitted[1]);
                         string timestamp = splitted[2];
-                        // The integer collected is the one from the second field; the first and
-                        // third fields are read but not used.
-                        addressIDs.Add(jobID);
+                        // The address ID of the first field is collected; the second and third
+                        // fields are read but not used.
+                        addressIDs.Add(addrID);
                     }
                     catch (Exception)
                     {

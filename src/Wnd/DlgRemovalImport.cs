@@ -45,7 +45,7 @@ namespace LanviRia.Wnd {
       string EscapedAddress = (anEmailAddress ?? "").Replace("'", "''");
 
       foreach (FieldInfo myFieldInfo in TableInfo.Addresses.FieldCollection) {
-        if ((myFieldInfo.Membership & FieldMembership.Email) == FieldMembership.Email) {
+        if ((myFieldInfo.Membership & MemberOfField.EMail) == MemberOfField.EMail) {
           Condition += myFieldInfo.LogicalName + " LIKE '" + EscapedAddress + "' OR ";
         }
       }
@@ -205,7 +205,7 @@ namespace LanviRia.Wnd {
     /// <param name="aJobID">Job ID of the Cobra jon</param>
     /// <returns>Error string or empty string if success</returns>
 
-    private string UpdateCobraRecord(string anEmailAddress, string aStatusKeyword, string aJobID) {
+    internal string UpdateCobraRecord(string anEmailAddress, string aStatusKeyword, string aJobID) {
 
 
       // Must create additional statement as single string as otherwise

@@ -1,0 +1,115 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
+using System.Text.RegularExpressions;
+
+namespace LanviRia.Tests
+{
+    // starts the mailing service stand-in (stubs/mailservice/mailservice.py) once for all tests and points the settings at it
+    public class ServiceFixture : IDisposable
+    {
+        public const string UserName = "demo";
+        public const string Password = "geheim";
+        public const int Credits = 1000;
+        public readonly int HttpPort = FreePort(), TcpPort = FreePort(), TlsPort = FreePort();
+        public readonly string WorkDir = Path.Combine(Path.GetTempPath(), "mailservice-" + Guid.NewGuid().ToString("N"));
+        public readonly string CertPath, CertName = "mailservice-" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".test";
+        private readonly Process mService;
+
+        public ServiceFixture()
+        {
+            string myRoot = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(myRoot, "LanviRia.sln")) && !File.Exists(Path.Combine(myRoot, "LanviRia.slnx")))
+            {
+                myRoot = Path.GetDirectoryName(myRoot.TrimEnd(Path.DirectorySeparatorChar));
+            }//while
+            CertPath = Path.Combine(WorkDir, "cert.pem");
+            ProcessStartInfo myStart = new ProcessStartInfo("python3", string.Format(
+                "\"{0}\" --http {1} --tcp {2} --tls {3} --work \"{4}\" --account {5}:{6}:1:{7} --pace 0.4 --cert-name {8}",
+                Path.Combine(myRoot, "stubs", "mailservice", "mailservice.py"), HttpPort, TcpPort, TlsPort, WorkDir, UserName, Password, Credits, CertName));
+            myStart.UseShellExecute = false;
+            myStart.RedirectStandardOutput = true;
+            mService = Process.Start(myStart);
+            string myLine = mService.StandardOutput.ReadLine();
+            if (myLine == null || !myLine.StartsWith("mailservice ready"))
+            {
+                throw new InvalidOperationException("mailing service stand-in did not start: " + myLine);
+            }//if
+            Process.Start("cert-sync", "--quiet --user \"" + CertPath + "\"").WaitForExit();
+            UseSettings(false);
+        }
+
+        // the plug-in's settings pointed at the stand-in; aUseSSL chooses TLS
+        public void UseSettings(bool aUseSSL)
+        {
+            Properties.Settings mySettings = Properties.Settings.Default;
+            mySettings.LocatorUrl = "http://127.0.0.1:" + HttpPort + "/svinfo/alnedex4cobra/";
+            mySettings.AlnedexDomain = "http://127.0.0.1:" + HttpPort;
+            mySettings.UserName = UserName;
+            mySettings.Password = Password;
+            mySettings.UseSSL = aUseSSL;
+        }
+
+        // GET of a path or of a link out of a mail (its host is replaced by the stand-in's), without following redirects
+        public string Get(string aPathOrUrl, out int aStatus, out string aLocation)
+        {
+            string myUrl = Regex.Replace(aPathOrUrl.Replace("&amp;", "&"), "^(https?://[^/]+)?", "http://127.0.0.1:" + HttpPort);
+            HttpWebRequest myRequest = (HttpWebRequest)WebRequest.Create(myUrl);
+            myRequest.AllowAutoRedirect = false;
+            HttpWebResponse myResponse;
+            try
+            {
+                myResponse = (HttpWebResponse)myRequest.GetResponse();
+            }
+            catch (WebException ex)
+            {
+                myResponse = (HttpWebResponse)ex.Response;
+            }//try
+            using (myResponse)
+            using (StreamReader myReader = new StreamReader(myResponse.GetResponseStream()))
+            {
+                aStatus = (int)myResponse.StatusCode;
+                aLocation = myResponse.Headers["Location"];
+                return myReader.ReadToEnd();
+            }//using
+        }
+
+        public string Get(string aPathOrUrl)
+        {
+            int myStatus;
+            string myLocation;
+            return Get(aPathOrUrl, out myStatus, out myLocation);
+        }
+
+        private static int FreePort()
+        {
+            TcpListener myListener = new TcpListener(IPAddress.Loopback, 0);
+            myListener.Start();
+            int myPort = ((IPEndPoint)myListener.LocalEndpoint).Port;
+            myListener.Stop();
+            return myPort;
+        }
+
+        public void Dispose()
+        {
+            File.WriteAllText(Path.Combine(WorkDir, "disposed"), "x");
+            try
+            {
+                mService.Kill();
+                mService.WaitForExit(5000);
+                // each run has its own certificate name, since Mono trusts only one certificate per subject; drop it again
+                X509Store myStore = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
+                myStore.Open(OpenFlags.ReadWrite);
+                myStore.Remove(new X509Certificate2(CertPath));
+                myStore.Close();
+            }
+            catch (Exception ex)
+            {
+                File.WriteAllText(Path.Combine(WorkDir, "disposed"), ex.ToString());
+            }//try
+        }
+    }
+}
