@@ -220,6 +220,10 @@ namespace Cobra.Common.Database.Interfaces
             {
                 throw new InvalidOperationException("Keine Adresse gebunden.");
             }
+            if (Scalar("SELECT 1 FROM ADDRESSES WHERE ID = @p0", myAddressID) == null)
+            {
+                throw new DevExpress.Xpo.Exceptions.CannotLoadObjectsException("Adresse " + myAddressID + " nicht gefunden.");
+            }
             if (Scalar("SELECT 1 FROM ADDRESS_KEYWORDS WHERE ADDRESSID = @p0 AND KEYWORDID = @p1", myAddressID, aKeywordID) != null)
             {
                 throw new InvalidOperationException("Cannot insert duplicate key: address " + myAddressID + " already has keyword " + aKeywordID);

@@ -281,3 +281,14 @@ namespace DevExpress.Xpo
         }
     }
 }
+
+namespace DevExpress.Xpo.Exceptions
+{
+    // thrown when a persistent object that was asked for is not in the database
+    public class CannotLoadObjectsException : Exception
+    {
+        public CannotLoadObjectsException(string aMessage) : base(aMessage)
+        {
+        }
+    }
+}

@@ -12,7 +12,7 @@ python3 mailservice.py --http 8080 --tcp 8081 --tls 8082 --work DIR \
 The TLS certificate is WORK/cert.pem (made by openssl at the first start); trust it with
 `cert-sync --user WORK/cert.pem`.
 """
-import argparse, base64, html, json, os, re, secrets, socketserver, ssl, subprocess, sys, threading, time
+import argparse, base64, html, json, os, re, secrets, socketserver, ssl, subprocess, threading, time
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import parse_qs, unquote, urlsplit
 

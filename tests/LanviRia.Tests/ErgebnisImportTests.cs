@@ -25,6 +25,7 @@ namespace LanviRia.Tests
             myList.Columns.Add("ID");
             myList.Rows.Add("anna@example.com", myDelivered);
             myList.Rows.Add("bernd@nirgends.invalid", myFailed);
+            myList.Rows.Add("niemand@example.com", 99);
             MessageDefinition myMessage = new MessageDefinition { FromAddress = "info@example.com", SubjectLine = "Test", PlainText = "Hallo" };
             string myJobID = myClient.SendMailing(myMessage, myList);
             for (int i = 0; i < 150 && myClient.RetrieveJobInformation(myJobID).Status != "Finished"; i++)
@@ -42,10 +43,11 @@ namespace LanviRia.Tests
                 myDialog.Controls.Find("EFailureKeyword", true)[0].Text = "NMS.<JobID>.<Versandstatus numerisch> <Versandstatus beschreibung>|<SMTP Rückgabecode>|<SMTP Ergebnisbeschreibung>";
                 ((Button)myDialog.Controls.Find("BImport", true)[0]).PerformClick();
 
-                Assert.Equal("2 Versandergebnisse bearbeitet.", XtraMessageBox.LastText);
+                Assert.Equal("3 Versandergebnisse bearbeitet.", XtraMessageBox.LastText);
                 Assert.Equal(new[] { "NMS." + myJobID + ".ok.0" }, HostDatabase.KeywordsOf(myDelivered));
                 Assert.Equal(new[] { "NMS." + myJobID + ".2 Host unknown|550|Host unknown" }, HostDatabase.KeywordsOf(myFailed));
                 Assert.Empty(HostDatabase.KeywordsOf(myOther));
+                Assert.Equal(2L, HostDatabase.Scalar("SELECT COUNT(*) FROM ADDRESS_KEYWORDS"));
             }
             finally
             {

@@ -95,7 +95,6 @@ namespace LanviRia.Tests
 
         public void Dispose()
         {
-            File.WriteAllText(Path.Combine(WorkDir, "disposed"), "x");
             try
             {
                 mService.Kill();
@@ -106,9 +105,8 @@ namespace LanviRia.Tests
                 myStore.Remove(new X509Certificate2(CertPath));
                 myStore.Close();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                File.WriteAllText(Path.Combine(WorkDir, "disposed"), ex.ToString());
             }//try
         }
     }
