@@ -241,18 +241,7 @@ namespace LanviRia.Wnd {
     /// <param name="e"></param>
 
     private void BBuildSuccessKeyword_Click(object sender, EventArgs e) {
-
-      // ---------------------------------- Let user define a keyword combining different status fields ---------------------
-      try {
-        DlgSelectStichwort myDialog = new DlgSelectStichwort(ESuccessKeyword.Text);
-        DialogResult Result = myDialog.ShowDialog();
-        if (Result == System.Windows.Forms.DialogResult.OK) {
-          ESuccessKeyword.Text = myDialog.Stichwort;
-        }
-      } catch (Exception ex) {
-        XtraMessageBox.Show("Fehler in Modul BBuildSuccessKeyword_Click: " + ex.ToString());
-      }
-
+      EditKeyword(ESuccessKeyword);
     }
 
     /// <summary>
@@ -262,18 +251,24 @@ namespace LanviRia.Wnd {
     /// <param name="e"></param>
 
     private void BBuildFailureKeyword_Click(object sender, EventArgs e) {
+      EditKeyword(EFailureKeyword);
+    }
 
-      // ---------------------------------- Let user define a keyword combining different status fields ---------------------
+    /// <summary>
+    /// Lets the user define a keyword combining different status fields in DlgSelectStichwort
+    /// </summary>
+    /// <param name="aKeywordBox">Box holding the keyword template</param>
+
+    private void EditKeyword(TextBox aKeywordBox) {
       try {
-        DlgSelectStichwort myDialog = new DlgSelectStichwort(EFailureKeyword.Text);
+        DlgSelectStichwort myDialog = new DlgSelectStichwort(aKeywordBox.Text);
         DialogResult Result = myDialog.ShowDialog();
         if (Result == System.Windows.Forms.DialogResult.OK) {
-          EFailureKeyword.Text = myDialog.Stichwort;
+          aKeywordBox.Text = myDialog.Stichwort;
         }
       } catch (Exception ex) {
-        XtraMessageBox.Show("Fehler in Modul BBuildFailureKeyword_Click: " + ex.ToString());
+        XtraMessageBox.Show("Fehler in Modul EditKeyword: " + ex.ToString());
       }
-
     }
 
   }

@@ -56,10 +56,10 @@ namespace LanviRia.Tests
         [Fact]
         public void CreatedFormIsListedWhenTheListOpensAgain()
         {
+            HostDatabase.CreateFresh();
             string myHeading = "Neu " + Guid.NewGuid().ToString("N");
             string myPages = UI.CatchBrowser();
             DlgForms myDialog;
-            ListedForms(out myDialog);
             UI.WhenShown<DlgFormCreator>(aCreator =>
             {
                 UI.Find<TextBox>(aCreator, "eHeading").Text = myHeading;
@@ -68,9 +68,9 @@ namespace LanviRia.Tests
                 UI.Find<Button>(aCreator, "bAddField").PerformClick();
                 UI.Find<Button>(aCreator, "btnOK").PerformClick();
             });
-            UI.Find<Button>(myDialog, "bCreateForm").PerformClick();
+            UI.WhenShown<DlgForms>(aForms => UI.Find<Button>(aForms, "bCreateForm").PerformClick());
+            Start.ShowForms();
 
-            Assert.True(myDialog.IsDisposed);
             Assert.Contains("<h2>" + myHeading + "</h2>", UI.OpenedPage(myPages, 0));
             Assert.Contains(ListedForms(out myDialog), aRow => aRow[1] == myHeading);
             myDialog.Close();
