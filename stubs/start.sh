@@ -6,8 +6,10 @@ set -e
 cd "$(dirname "$0")/.."
 WORK=${WORK:-/tmp/lanviria-demo}
 mkdir -p "$WORK"
+# a certificate name of its own for each work folder: Mono trusts one certificate per name
+[ -f "$WORK/certname" ] || echo "mailservice-$(date +%s).test" > "$WORK/certname"
 python3 stubs/mailservice/mailservice.py --http 8780 --tcp 8781 --tls 8782 --work "$WORK" \
-    --account demo:geheim:1:1000 --pace 2 --cert-name mailservice.test > "$WORK/service.log" 2>&1 &
+    --account demo:geheim:1:1000 --pace 2 --cert-name "$(cat "$WORK/certname")" > "$WORK/service.log" 2>&1 &
 SERVICE=$!
 trap 'kill $SERVICE' EXIT
 until grep -q "mailservice ready" "$WORK/service.log"; do sleep 0.2; done
