@@ -1,8 +1,6 @@
 using System;
-using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Windows.Forms;
 using Cobra.Common;
 using Cobra.Common.GridControls;
@@ -33,29 +31,6 @@ namespace LanviRia.Tests
             XtraMessageBox.AutoAnswer = null;
         }
 
-        // sends a mailing to the given addresses (ID = position + 1 unless given) and waits for aStatus
-        private string Send(string aSubject, string aStatus, params string[] anEmails)
-        {
-            AlnedexClient myClient = new AlnedexHelper().GetAlnedexClient();
-            DataTable myList = new DataTable();
-            myList.Columns.Add("email");
-            myList.Columns.Add("ID");
-            for (int i = 0; i < anEmails.Length; i++)
-            {
-                string[] myParts = (anEmails[i] + ";" + (i + 1)).Split(';');
-                myList.Rows.Add(myParts[0], myParts[1]);
-            }//for
-            MessageDefinition myMessage = new MessageDefinition { FromAddress = "info@firma.example", SubjectLine = aSubject, PlainText = "Hallo",
-                HtmlText = "<html><body><a href=\"http://www.firma.example/angebot\">Angebot</a></body></html>" };
-            string myJobID = myClient.SendMailing(myMessage, myList);
-            for (int i = 0; i < 100 && myClient.RetrieveJobInformation(myJobID).Status != aStatus; i++)
-            {
-                Thread.Sleep(100);
-            }//for
-            Assert.Equal(aStatus, myClient.RetrieveJobInformation(myJobID).Status);
-            return myJobID;
-        }
-
         private static ListViewItem Select(DlgMailings aDialog, string aJobID)
         {
             ListViewItem myItem = UI.Find<ListView>(aDialog, "lvJobs").Items.Cast<ListViewItem>().Single(anItem => anItem.Text == aJobID);
@@ -66,7 +41,7 @@ namespace LanviRia.Tests
         [Fact]
         public void MailingsAskForMissingCredentialsThenListTheJobsAndCancelEndsQuietly()
         {
-            string myJobID = Send("Frühjahrsangebot", "Finished", "anna@firma.example");
+            string myJobID = mService.Send("Frühjahrsangebot", "Finished", "anna@firma.example");
             Properties.Settings.Default.UserName = "";
             Properties.Settings.Default.Password = "";
             UI.WhenShown<DlgSettings>(aSettings =>
@@ -94,7 +69,7 @@ namespace LanviRia.Tests
         public void ReportAndLogPagesShowTheJobsData()
         {
             string myPages = UI.CatchBrowser();
-            string myJobID = Send("Bericht", "Finished", "anna@firma.example", "bert@nirgends.invalid");
+            string myJobID = mService.Send("Bericht", "Finished", "anna@firma.example", "bert@nirgends.invalid");
             DlgMailings myDialog = new DlgMailings();
             myDialog.Show();
             Select(myDialog, myJobID);
@@ -112,7 +87,7 @@ namespace LanviRia.Tests
         [Fact]
         public void StornierenCancelsADeliveringMailingAndTheListShowsIt()
         {
-            string myJobID = Send("Storno", "Delivering", Enumerable.Range(1, 30).Select(i => "empf" + i + "@firma.example").ToArray());
+            string myJobID = mService.Send("Storno", "Delivering", Enumerable.Range(1, 30).Select(i => "empf" + i + "@firma.example").ToArray());
             XtraMessageBox.AutoAnswer = DialogResult.Yes;
             DlgMailings myDialog = new DlgMailings();
             myDialog.Show();
@@ -126,7 +101,7 @@ namespace LanviRia.Tests
         [Fact]
         public void FortsetzenResumesAPausedMailing()
         {
-            string myJobID = Send("Pause", "Delivering", Enumerable.Range(1, 30).Select(i => "empf" + i + "@firma.example").ToArray());
+            string myJobID = mService.Send("Pause", "Delivering", Enumerable.Range(1, 30).Select(i => "empf" + i + "@firma.example").ToArray());
             AlnedexClient myClient = new AlnedexHelper().GetAlnedexClient();
             Assert.True(myClient.PauseMailing(myJobID));
             DlgMailings myDialog = new DlgMailings();
@@ -147,7 +122,7 @@ namespace LanviRia.Tests
             int myBert = HostDatabase.AddAddress("bert@firma.example");
             int myCarl = HostDatabase.AddAddress("carl@firma.example");
             HostDatabase.AddAddress("dora@firma.example");
-            string myJobID = Send("Recherche", "Finished", "anna@firma.example;" + myAnna, "bert@firma.example;" + myBert, "carl@firma.example;" + myCarl);
+            string myJobID = mService.Send("Recherche", "Finished", "anna@firma.example;" + myAnna, "bert@firma.example;" + myBert, "carl@firma.example;" + myCarl);
             foreach (string myEmail in new[] { "anna@firma.example", "carl@firma.example" })
             {
                 string myMail = mService.Get("/debug/message?job=" + myJobID + "&email=" + myEmail);

@@ -1,9 +1,6 @@
 using System;
-using System.Data;
-using System.Threading;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
-using LanviRia.Classes;
 using LanviRia.Wnd;
 using Xunit;
 
@@ -12,6 +9,13 @@ namespace LanviRia.Tests
     [Collection("Plugin")]
     public class ErgebnisImportTests
     {
+        private readonly ServiceFixture mService;
+
+        public ErgebnisImportTests(ServiceFixture aService)
+        {
+            mService = aService;
+        }
+
         [Fact]
         public void ImportTagsEachRecipientWithTheKeywordOfItsResult()
         {
@@ -19,20 +23,7 @@ namespace LanviRia.Tests
             int myDelivered = HostDatabase.AddAddress("anna@example.com");
             int myFailed = HostDatabase.AddAddress("bernd@nirgends.invalid");
             int myOther = HostDatabase.AddAddress("carl@example.com");
-            AlnedexClient myClient = new AlnedexHelper().GetAlnedexClient();
-            DataTable myList = new DataTable();
-            myList.Columns.Add("email");
-            myList.Columns.Add("ID");
-            myList.Rows.Add("anna@example.com", myDelivered);
-            myList.Rows.Add("bernd@nirgends.invalid", myFailed);
-            myList.Rows.Add("niemand@example.com", 99);
-            MessageDefinition myMessage = new MessageDefinition { FromAddress = "info@example.com", SubjectLine = "Test", PlainText = "Hallo" };
-            string myJobID = myClient.SendMailing(myMessage, myList);
-            for (int i = 0; i < 150 && myClient.RetrieveJobInformation(myJobID).Status != "Finished"; i++)
-            {
-                Thread.Sleep(200);
-            }//for
-            Assert.Equal("Finished", myClient.RetrieveJobInformation(myJobID).Status);
+            string myJobID = mService.Send("Test", "Finished", "anna@example.com;" + myDelivered, "bernd@nirgends.invalid;" + myFailed, "niemand@example.com;99");
 
             XtraMessageBox.AutoAnswer = DialogResult.Yes;
             try

@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
@@ -93,20 +92,6 @@ namespace LanviRia.Tests
             Assert.Contains("<h2>" + myHeading + "</h2>", myPage);
         }
 
-        // a mailing to the given addresses (columns email, ID); returns its job ID
-        private static string SendTo(params object[] anEmailsAndIDs)
-        {
-            DataTable myList = new DataTable();
-            myList.Columns.Add("email");
-            myList.Columns.Add("ID");
-            for (int i = 0; i < anEmailsAndIDs.Length; i += 2)
-            {
-                myList.Rows.Add(anEmailsAndIDs[i], anEmailsAndIDs[i + 1]);
-            }//for
-            MessageDefinition myMessage = new MessageDefinition { FromAddress = "info@example.com", SubjectLine = "Abmeldung", PlainText = "Hallo" };
-            return new AlnedexHelper().GetAlnedexClient().SendMailing(myMessage, myList);
-        }
-
         // runs the removal import; aAnswer answers every question it asks
         private static void RunRemovalImport(bool aMarkRemoval, DialogResult anAnswer)
         {
@@ -137,7 +122,7 @@ namespace LanviRia.Tests
             int myRemovedID = HostDatabase.AddAddress(myRemoved);
             int myComplainingID = HostDatabase.AddAddress("firma@example.com", myComplaining);
             int myOtherID = HostDatabase.AddAddress("bleibt@example.com");
-            string myJobID = SendTo(myRemoved, myRemovedID, myComplaining, myComplainingID);
+            string myJobID = mService.Send("Abmeldung", null, myRemoved + ";" + myRemovedID, myComplaining + ";" + myComplainingID);
             mService.Get("/removal.aspx?ID=" + myJobID + "&LEA=" + myRemoved);
             mService.Get("/complaint.aspx?ID=" + myJobID + "&LEA=" + myComplaining);
 
@@ -157,7 +142,7 @@ namespace LanviRia.Tests
             HostDatabase.CreateFresh();
             string myRemoved = "wieder-" + Guid.NewGuid().ToString("N") + "@example.com";
             int myRemovedID = HostDatabase.AddAddress(myRemoved);
-            string myJobID = SendTo(myRemoved, myRemovedID);
+            string myJobID = mService.Send("Abmeldung", null, myRemoved + ";" + myRemovedID);
             mService.Get("/removal.aspx?ID=" + myJobID + "&LEA=" + myRemoved);
             new Receiver("EMail1 LIKE '" + myRemoved + "'").SetKeyword("NL.Abmeldung." + myJobID);
 

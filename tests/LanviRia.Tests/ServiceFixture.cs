@@ -1,10 +1,13 @@
 using System;
+using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
+using System.Threading;
+using LanviRia.Classes;
 
 namespace LanviRia.Tests
 {
@@ -82,6 +85,32 @@ namespace LanviRia.Tests
             int myStatus;
             string myLocation;
             return Get(aPathOrUrl, out myStatus, out myLocation);
+        }
+
+        // sends a mailing to the given addresses ("email" or "email;ID", ID = position + 1 unless given) and waits for aStatus (null: no wait)
+        public string Send(string aSubject, string aStatus, params string[] anEmails)
+        {
+            AlnedexClient myClient = new AlnedexHelper().GetAlnedexClient();
+            DataTable myList = new DataTable();
+            myList.Columns.Add("email");
+            myList.Columns.Add("ID");
+            for (int i = 0; i < anEmails.Length; i++)
+            {
+                string[] myParts = (anEmails[i] + ";" + (i + 1)).Split(';');
+                myList.Rows.Add(myParts[0], myParts[1]);
+            }//for
+            MessageDefinition myMessage = new MessageDefinition { FromAddress = "info@firma.example", SubjectLine = aSubject, PlainText = "Hallo",
+                HtmlText = "<html><body><a href=\"http://www.firma.example/angebot\">Angebot</a></body></html>" };
+            string myJobID = myClient.SendMailing(myMessage, myList);
+            for (int i = 0; aStatus != null && i < 100 && myClient.RetrieveJobInformation(myJobID).Status != aStatus; i++)
+            {
+                Thread.Sleep(100);
+            }//for
+            if (aStatus != null)
+            {
+                Xunit.Assert.Equal(aStatus, myClient.RetrieveJobInformation(myJobID).Status);
+            }//if
+            return myJobID;
         }
 
         private static int FreePort()
