@@ -24,15 +24,10 @@ namespace LanviRia.Tests
 
         public ServiceFixture()
         {
-            string myRoot = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(myRoot, "LanviRia.sln")) && !File.Exists(Path.Combine(myRoot, "LanviRia.slnx")))
-            {
-                myRoot = Path.GetDirectoryName(myRoot.TrimEnd(Path.DirectorySeparatorChar));
-            }//while
             CertPath = Path.Combine(WorkDir, "cert.pem");
             ProcessStartInfo myStart = new ProcessStartInfo("python3", string.Format(
                 "\"{0}\" --http {1} --tcp {2} --tls {3} --work \"{4}\" --account {5}:{6}:1:{7} --pace 0.4 --cert-name {8}",
-                Path.Combine(myRoot, "stubs", "mailservice", "mailservice.py"), HttpPort, TcpPort, TlsPort, WorkDir, UserName, Password, Credits, CertName));
+                Path.Combine(UI.RepoRoot(), "stubs", "mailservice", "mailservice.py"), HttpPort, TcpPort, TlsPort, WorkDir, UserName, Password, Credits, CertName));
             myStart.UseShellExecute = false;
             myStart.RedirectStandardOutput = true;
             mService = Process.Start(myStart);

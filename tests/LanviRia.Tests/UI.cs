@@ -28,6 +28,17 @@ namespace LanviRia.Tests
             myTimer.Start();
         }
 
+        // the checkout's root folder, the one holding LanviRia.slnx
+        public static string RepoRoot()
+        {
+            string myRoot = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(myRoot, "LanviRia.slnx")))
+            {
+                myRoot = Path.GetDirectoryName(myRoot.TrimEnd(Path.DirectorySeparatorChar));
+            }//while
+            return myRoot;
+        }
+
         public static T Find<T>(Control aForm, string aName) where T : Control
         {
             return (T)aForm.Controls.Find(aName, true)[0];
@@ -36,14 +47,9 @@ namespace LanviRia.Tests
         // puts the system browser stand-in (stubs/browser/xdg-open) first on PATH; returns the folder it keeps the pages in
         public static string CatchBrowser()
         {
-            string myRoot = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(myRoot, "LanviRia.slnx")))
-            {
-                myRoot = Path.GetDirectoryName(myRoot.TrimEnd(Path.DirectorySeparatorChar));
-            }//while
             string myPages = Path.Combine(Path.GetTempPath(), "pages-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("XDG_OPEN_DIR", myPages);
-            Environment.SetEnvironmentVariable("PATH", Path.Combine(myRoot, "stubs", "browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(RepoRoot(), "stubs", "browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
             return myPages;
         }
 
