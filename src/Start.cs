@@ -20,5 +20,10 @@ namespace LanviRia
         {
             new DlgRemovalImport().ShowDialog(CobraMain.MainWindow);
         }
+
+        public static void ShowSettings()
+        {
+            new DlgSettings().ShowDialog(CobraMain.MainWindow);
+        }
     }
 }

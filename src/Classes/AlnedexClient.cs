@@ -764,10 +764,11 @@ public string ProxyServer
             // XML ending tag. 
             int bytes = -1;
             bool RDXMLStreamStarted = false;
+            // one decoder for all reads: it keeps a character split between two reads
+            Decoder decoder = Encoding.UTF8.GetDecoder();
             do
             {
                 bytes = sslStream.Read(to_char_array, 0, to_char_array.Length);
-                Decoder decoder = Encoding.UTF8.GetDecoder();
 
                 char[] chars = new char[decoder.GetCharCount(to_char_array, 0, bytes)];
                 decoder.GetChars(to_char_array, 0, bytes, chars, 0);
@@ -918,6 +919,7 @@ public string ProxyServer
                     {
                         Byte[] bytesReceived = new Byte[16001];
                         bytesReceived = new Byte[16001];//socket read buffer, maximum is 16KB
+                        Decoder tDecoder = Encoding.UTF8.GetDecoder();//keeps a character split between two reads
 
                         LogCall("Alnedex.SendCommand: Begin of transmission to " + this.ServerIP);
 
@@ -950,7 +952,9 @@ public string ProxyServer
                                     tRetVal.ResponseString = "Failed";
                                     return tRetVal;
                                 }
-                                strTemp = Encoding.UTF8.GetString(bytesReceived, 0, charsReceived);
+                                char[] tChars = new char[tDecoder.GetCharCount(bytesReceived, 0, charsReceived)];
+                                tDecoder.GetChars(bytesReceived, 0, charsReceived, tChars, 0);
+                                strTemp = new string(tChars);
                                 strDialogue = strDialogue + strTemp;
                                 System.Threading.Thread.Sleep(100);
                                 numBytes = tServerSocket.Available;
@@ -1697,8 +1701,8 @@ public string ProxyServer
 
                 if (tResponseObject.ResponseString == "RDImportContactsOk")
                 {
-                    tResult.RecordCount = Convert.ToInt16(tResponseObject.MaxMails);
-                    tResult.ImportFileCategoryID = Convert.ToInt16(tResponseObject.MessageToUser);
+                    tResult.RecordCount = Convert.ToInt32(tResponseObject.MaxMails);
+                    tResult.ImportFileCategoryID = Convert.ToInt32(tResponseObject.MessageToUser);
 
                     return tResult;
                 }//if successful 

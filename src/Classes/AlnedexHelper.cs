@@ -137,6 +137,7 @@ namespace LanviRia.Classes
 
                     myUserName = myEmlundHelper.GetUserName();
                     myPassword = myEmlundHelper.GetPassword();
+                    myUseSSL = myEmlundHelper.GetUseSSL();
                 }
 
 

@@ -193,7 +193,7 @@ namespace LanviRia.Wnd
                     {
                         XtraMessageBox.Show(alnedex.GetErrorDetails());
                         this.DialogResult = DialogResult.None;
-                        this.Dispose();
+                        this.Close();
                         return;
                     }
                     foreach (Classes.FormInformation f in forms)

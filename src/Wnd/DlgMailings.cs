@@ -292,14 +292,14 @@ namespace LanviRia.Wnd
                 try
                 {
                     // The client is called with 50. A null list counts as a failure: the client's
-                    // error details are shown and the form is disposed before any rows are added.
+                    // error details are shown and the form closes before any rows are added.
                     List<JobInformation> joblist = alnedex.RetrieveJobs(50);
 
                     if (joblist == null)
                     {
                         XtraMessageBox.Show(alnedex.GetErrorDetails());
                         this.DialogResult = DialogResult.None;
-                        this.Dispose();
+                        this.Close();
                         return;
                     }
 

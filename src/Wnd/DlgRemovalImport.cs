@@ -97,9 +97,12 @@ namespace LanviRia.Wnd {
 
         string myRemovalFile = DownloadAllRemovals();
         // DownloadAllRemovals has already shown the server error; on this return the dialog stays
-        // on the progress view with Import disabled.
+        // on the progress view with Import disabled. A cancelled credentials dialog has put it back
+        // on the settings view and ends the import without a message.
         if (string.IsNullOrEmpty(myRemovalFile)) {
-          XtraMessageBox.Show("Versandprotokoll kann nicht geladen werden.");
+          if (!HasCanceled) {
+            XtraMessageBox.Show("Versandprotokoll kann nicht geladen werden.");
+          }
           return;
         }
 
@@ -303,13 +306,21 @@ namespace LanviRia.Wnd {
       // ---------------------------------- Set up Credentials ---------------------
 
       AlnedexHelper myHelper = new AlnedexHelper();
-      // Credentials come from one helper instance and the client from a second; both values are
-      // set on the client before the query.
+      // The client comes from one helper instance and the credentials from a second; they are read
+      // once the client exists, so those just entered in its credentials dialog are set on it.
+      AlnedexHelper Helper = new AlnedexHelper();
+      AlnedexClient ec = Helper.GetAlnedexClient();
+      if (ec == null) {
+        // A cancelled credentials dialog ends the import quietly.
+        if (Helper.LastError == "cancel") {
+          ShowSettings();
+          HasCanceled = true;
+        }
+        return "";
+      }
       string UserName = myHelper.GetUserName();
       string Password = myHelper.GetPassword();
 
-      AlnedexHelper Helper = new AlnedexHelper();
-      AlnedexClient ec = Helper.GetAlnedexClient();
       ec.UserName = UserName;
       ec.Password = Password;
 

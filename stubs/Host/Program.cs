@@ -52,6 +52,7 @@ namespace Host
             myPlugin.DropDownItems.Add("Mailing-Berichte...", null, (s, e) => LanviRia.Start.ShowMailings());
             myPlugin.DropDownItems.Add("Anmeldeformulare...", null, (s, e) => LanviRia.Start.ShowForms());
             myPlugin.DropDownItems.Add("Abmeldungen importieren...", null, (s, e) => LanviRia.Start.ShowRemovalImport());
+            myPlugin.DropDownItems.Add("Einstellungen...", null, (s, e) => LanviRia.Start.ShowSettings());
             ToolStripMenuItem myView = new ToolStripMenuItem("Ansicht");
             myView.DropDownItems.Add("Alle Adressen", null, (s, e) => myGrids.ToggleQuery(false));
             myView.DropDownItems.Add("Recherche", null, (s, e) => myGrids.ToggleQuery(true));

@@ -142,7 +142,7 @@ def spam_check(mime):
         ("EXCLAMATION", 1.0, "Several exclamation marks", "!!" in mime),
         ("MONEY_WORDS", 1.5, "Words like free, gratis, win or cash", re.search(r"\b(free|gratis|kostenlos|win|gewinn\w*|cash|viagra)\b", mime, re.I) is not None),
         ("NO_REMOVAL_LINK", 2.0, "No removal link", "/removal.aspx" not in mime and "unsubscribe" not in mime.lower()),
-        ("NO_PLAIN_TEXT", 1.0, "No plain text part", "text/plain" not in mime.lower() or not re.search(r"text/plain[^\n]*\n(?:[^\n]+\n)*\r?\n\s*\S", body.replace("\r", ""))),
+        ("NO_PLAIN_TEXT", 1.0, "No plain text part", "text/plain" not in mime.lower() or not re.search(r"text/plain[^\n]*\n(?:[^\n]+\n)*\r?\n\s*(?!--)\S", body.replace("\r", ""))),
         ("NO_SUBJECT", 1.5, "Empty subject", not subj),
     ]
     hits = [r for r in rules if r[3]]
@@ -191,6 +191,7 @@ def handle(c, ip):
                 return {"ResponseString": "Trial Account Creation Failed", "MessageToUser": "Account exists or data missing"}
             S["accounts"][name] = {"pwd": c["Password"], "level": "0", "credits": 100, "used": 0,
                                    "email": c["UserEmailAddress"], "name": c["Name"], "trial": True}
+            save()
             return {"ResponseString": "Trial Account Created.", "UserName": name, "IsTrialAccount": "True"}
         acc = S["accounts"].get(user)
         if not acc or acc["pwd"] != c["Password"]:

@@ -177,6 +177,27 @@ namespace LanviRia.Tests
         }
 
         [Fact]
+        public void LongRepliesKeepTheirUmlautsOverTcpAndTls()
+        {
+            // no valid address: its delivery log row gives it back whole, in a reply read in several parts
+            string myAddress = new string('ä', 17000) + "@firma.example";
+            AlnedexClient myClient = Client();
+            string myJob = myClient.SendMailing(Message("Umlaute"), Recipients(myAddress + ";51;Ö"));
+            WaitFor(myClient, myJob, "Finished");
+
+            Assert.Equal(myAddress, myClient.RetrieveDeliveryLog(myJob).Single().EmailAddress);
+            mService.UseSettings(true);
+            try
+            {
+                Assert.Equal(myAddress, Client().RetrieveDeliveryLog(myJob).Single().EmailAddress);
+            }
+            finally
+            {
+                mService.UseSettings(false);
+            }//try
+        }
+
+        [Fact]
         public void PausedMailingStopsAndRetryDeliversTheRest()
         {
             AlnedexClient myClient = Client();

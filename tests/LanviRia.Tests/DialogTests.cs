@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -44,12 +45,7 @@ namespace LanviRia.Tests
             string myJobID = mService.Send("Frühjahrsangebot", "Finished", "anna@firma.example");
             Properties.Settings.Default.UserName = "";
             Properties.Settings.Default.Password = "";
-            UI.WhenShown<DlgSettings>(aSettings =>
-            {
-                UI.Find<TextBox>(aSettings, "EUserName").Text = ServiceFixture.UserName;
-                UI.Find<TextBox>(aSettings, "EPassword").Text = ServiceFixture.Password;
-                UI.Find<Button>(aSettings, "BOk").PerformClick();
-            });
+            UI.AnswerCredentials();
             DlgMailings myDialog = new DlgMailings();
             myDialog.Show();
             ListViewItem myItem = Select(myDialog, myJobID);
@@ -63,6 +59,49 @@ namespace LanviRia.Tests
             myDialog.Show();
             Assert.False(myDialog.Visible);
             Assert.Null(XtraMessageBox.LastText);
+        }
+
+        [Fact]
+        public void MailingsShowARefusedLoginOnceAndClose()
+        {
+            Properties.Settings.Default.Password = "falsch";
+            try
+            {
+                DlgMailings myDialog = new DlgMailings();
+                myDialog.ShowDialog();
+                Assert.False(myDialog.Visible);
+                Assert.Equal("Login failed", XtraMessageBox.LastText);
+            }
+            finally
+            {
+                mService.UseSettings(false);
+            }//try
+        }
+
+        [Fact]
+        public void KeywordTemplatesKeepTheirDefaultsWhenTheCredentialsAreSaved()
+        {
+            // this test process's stored settings go, so the templates are at their defaults and never assigned
+            string myData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            foreach (string myStore in Directory.GetDirectories(myData).SelectMany(aFolder => Directory.GetDirectories(aFolder, "LanviRia.Tests*")))
+            {
+                Directory.Delete(myStore, true);
+            }//foreach
+            Properties.Settings.Default.Reload();
+            try
+            {
+                UI.AnswerCredentials();
+                new DlgSettings().ShowDialog();
+                Properties.Settings.Default.Reload();
+
+                // Mono drops the trailing space of a stored value
+                Assert.Equal("News & Mail Service.Newsletter.Abmeldung.<jobid>", Properties.Settings.Default.NewsletterStichwortAbmeldung.TrimEnd());
+                Assert.Equal("News & Mail Service.Newsletter.Beschwerde.<jobid>", Properties.Settings.Default.NewsletterStichwortBeschwerde.TrimEnd());
+            }
+            finally
+            {
+                mService.UseSettings(false);
+            }//try
         }
 
         [Fact]

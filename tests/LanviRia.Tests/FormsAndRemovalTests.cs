@@ -125,6 +125,10 @@ namespace LanviRia.Tests
             string myJobID = mService.Send("Abmeldung", null, myRemoved + ";" + myRemovedID, myComplaining + ";" + myComplainingID);
             mService.Get("/removal.aspx?ID=" + myJobID + "&LEA=" + myRemoved);
             mService.Get("/complaint.aspx?ID=" + myJobID + "&LEA=" + myComplaining);
+            // no saved credentials: the import asks for them and goes on with those typed
+            Properties.Settings.Default.UserName = "";
+            Properties.Settings.Default.Password = "";
+            UI.AnswerCredentials();
 
             RunRemovalImport(true, DialogResult.Yes);
 

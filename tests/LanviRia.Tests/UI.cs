@@ -28,6 +28,17 @@ namespace LanviRia.Tests
             myTimer.Start();
         }
 
+        // answers the credentials dialog (DlgSettings) with the service's user and password and OK
+        public static void AnswerCredentials()
+        {
+            WhenShown<Wnd.DlgSettings>(aSettings =>
+            {
+                Find<TextBox>(aSettings, "EUserName").Text = ServiceFixture.UserName;
+                Find<TextBox>(aSettings, "EPassword").Text = ServiceFixture.Password;
+                Find<Button>(aSettings, "BOk").PerformClick();
+            });
+        }
+
         // the checkout's root folder, the one holding LanviRia.slnx
         public static string RepoRoot()
         {
