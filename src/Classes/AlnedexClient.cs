@@ -616,8 +616,10 @@ public string ProxyServer
 
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                mHasError = true;
+                mErrorDetails = e.ToString();
             }
 
             return tRetVal;
@@ -632,7 +634,7 @@ public string ProxyServer
             if (tResult.Length == 2)
             {
                 this.ServerIP = tResult[0];
-                this.ServerPort = Convert.ToInt16(tResult[1]);
+                this.ServerPort = Convert.ToInt32(tResult[1]);
                 return true;
             }//if (tResult.Length == 2)
             else
@@ -651,7 +653,7 @@ public string ProxyServer
             string src = null;
             try
             {
-                src = webClient.DownloadString("http://www.mailserver.example/rds.htm");
+                src = webClient.DownloadString("https://www.mailserver.example/rds.htm");
                 return src;
             }
             catch (Exception e)
@@ -960,7 +962,7 @@ public string ProxyServer
                                 numBytes = tServerSocket.Available;
                             }
 
-                            if (string.IsNullOrEmpty(strDialogue))//not timed-out yet
+                            if (strDialogue.IndexOf("<FinishedXML>") <= 0)//no complete reply yet: counts towards the timeout
                             {
                                 tEscapedMilliSeconds = tEscapedMilliSeconds + 300;
                                 if (tEscapedMilliSeconds >= tTimeout)//timed-out

@@ -163,6 +163,12 @@ namespace LanviRia.Classes
                     return null;
                 }
 
+                if (myIP.IndexOf("Fehler") > -1)
+                {
+                    LastError = myIP;
+                    return null;
+                }
+
                 myAlnedexClient.ServerIP = myIP;
                 myAlnedexClient.ServerPort = myPort;
                 myAlnedexClient.SSLPort = myPort;
@@ -244,7 +250,7 @@ namespace LanviRia.Classes
                 if (myResponse.StartsWith("<!DOCTYPE"))
                 {
                     myResponse = "Fehler - Server nicht auffindbar - falsches Datenformat";
-                    myResponse = myClient.DownloadString("http://www.fallback.example/svinfo/alnedex4cobra/" + myFileName);
+                    myResponse = myClient.DownloadString(Properties.Settings.Default.LocatorFallbackUrl + myFileName);
                     if (myResponse.StartsWith("<!DOCTYPE"))
                     {
                         myResponse = "Fehler - Server nicht auffindbar - falsches Datenformat";
@@ -256,7 +262,7 @@ namespace LanviRia.Classes
                 myResponse = "Fehler - Server nicht auffindbar - keine Verbindung zum Lokalisierungsserver";
                 try
                 {
-                    myResponse = myClient.DownloadString("http://www.fallback.example/svinfo/alnedex4cobra/rds.htm");
+                    myResponse = myClient.DownloadString(Properties.Settings.Default.LocatorFallbackUrl + myFileName);
                     if (myResponse.StartsWith("<!DOCTYPE"))
                     {
                         myResponse = "Fehler - Server nicht auffindbar - falsches Datenformat";

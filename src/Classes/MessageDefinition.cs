@@ -91,7 +91,7 @@ namespace LanviRia.Classes
             byte[] bytes = System.Text.Encoding.UTF8.GetBytes(aString);
             if (bytes.Length > aString.Length)
             {
-                string outvalue = Convert.ToBase64String(bytes);
+                string outvalue = Convert.ToBase64String(bytes, includeISO ? Base64FormattingOptions.None : Base64FormattingOptions.InsertLineBreaks);
                 if (includeISO)
                 {
                     string outvalue2 = "=?UTF-8?B?" + outvalue + "=?=";
@@ -117,10 +117,10 @@ namespace LanviRia.Classes
             String myPlainText = "";
             string myAllAttachments="";
 
-            mySubJectLine = this.SubjectLine;
+            mySubJectLine = ConvertToBase64RFC(this.SubjectLine, true);
             myFromLine = this.FromAddress;
             myHTMLText = this.HtmlText;
-            myPlainText = this.PlainText;
+            myPlainText = ConvertToBase64RFC(this.PlainText, false);
 
             ProcessHTMLImages(ref myHTMLText, ref myAllAttachments);
 
@@ -228,9 +228,9 @@ namespace LanviRia.Classes
             string myFileAttachmentString=null;
             string myReducedFileName = null;
 
-            string[] myLocationArray = this.HTMLImageLocationFolder.Split('\\');
+            string[] myLocationArray = this.HTMLImageLocationFolder.TrimEnd('\\').Split('\\');
 
-            string myFolderName = myLocationArray[myLocationArray.Length - 2];
+            string myFolderName = myLocationArray[myLocationArray.Length - 1];
             
             foreach(String aFilename in myFileNames)
             {
@@ -238,6 +238,8 @@ namespace LanviRia.Classes
                 myReducedFileName = Path.GetFileName(myFileName); 
                 anHTMLText = anHTMLText.Replace(myFolderName + "/" + myReducedFileName, "cid:" + myReducedFileName);
                 myContentInfo = GetContentTypeInfo(myReducedFileName);
+                if (string.IsNullOrEmpty(myContentInfo))
+                    continue;//not an image: no part without a content type
                 myFileAttachmentString = EncodeBase64File(myFileName);
                 anAttachmentString = anAttachmentString + "------=_MSG_PART_1" + Environment.NewLine;
                 anAttachmentString = anAttachmentString + myContentInfo;
@@ -253,7 +255,7 @@ namespace LanviRia.Classes
             try
             {
                 byte[] fileContentBuffer = File.ReadAllBytes(aFileName);
-                string base64String = Convert.ToBase64String(fileContentBuffer);
+                string base64String = Convert.ToBase64String(fileContentBuffer, Base64FormattingOptions.InsertLineBreaks);
 
                 return base64String;
             }
@@ -286,7 +288,7 @@ namespace LanviRia.Classes
             else if ((aFileName.ToLower().IndexOf(".jpg") > -1) | (aFileName.ToLower().IndexOf(".jpeg") > -1))
             {
                 aFileName = "<" + aFileName + ">";
-                ContentInfo = ContentInfo + "Content-Type: image/jpg" + Environment.NewLine;
+                ContentInfo = ContentInfo + "Content-Type: image/jpeg" + Environment.NewLine;
                 ContentInfo = ContentInfo + "Content-Transfer-Encoding: base64" + Environment.NewLine;
                 ContentInfo = ContentInfo + "Content-ID: " + aFileName + Environment.NewLine;
                 ContentInfo = ContentInfo + Environment.NewLine;

@@ -48,7 +48,7 @@ namespace LanviRia.Classes
                 myResult = myResult + " " + Name.Replace(myDelimiter, "_mychr176_").Trim() + myDelimiter;
                 myResult = myResult + " " + NewPassword.Replace(myDelimiter, "_mychr176_").Trim() + myDelimiter;
                 myResult = myResult + " " + JobID.Replace(myDelimiter, "_mychr176_").Trim() + myDelimiter;
-                myResult = myResult + " " + JobID.Replace(myDelimiter, "_mychr176_").Trim() + myDelimiter;
+                myResult = myResult + " " + RecipientCount.Replace(myDelimiter, "_mychr176_").Trim() + myDelimiter;
                 myResult = myResult + " " + RecipientList.Replace(myDelimiter, "_mychr176_").Trim() + myDelimiter;
                 myResult = myResult + " " + EUVersion.Replace(myDelimiter, "_mychr176_").Trim() + myDelimiter;
                 return "<RDCMD>" + myResult + "<FinishedXMLStream>";

@@ -61,15 +61,15 @@ namespace LanviRia.Classes
             mResult = mResult + " " + MaxSize + "?";
             mResult = mResult + " " + EmailsSent + "?";
             mResult = mResult + " " + RemainingMails + "?";
-            mResult = mResult + " " + ResponseString + "?";
+            mResult = mResult + " " + ResponseString.Replace("?", "_mychr176_") + "?";
             mResult = mResult + " " + Report.Replace("?","_mychr176_") + "?";
-            mResult = mResult + " " + MessageToUser + "?";
-            mResult = mResult + " " + UserName + "?";
+            mResult = mResult + " " + MessageToUser.Replace("?", "_mychr176_") + "?";
+            mResult = mResult + " " + UserName.Replace("?", "_mychr176_") + "?";
             mResult = mResult + " " + JobID + "?";
             mResult = mResult + " " + IsTrialAccount + "?";
             mResult = mResult + " " + Logfile.Replace("?", "_mychr176_") + "?";
             mResult = mResult + " " + UserEmail.Replace("?", "_mychr176_") + "?";
-            mResult = mResult + " " + Pwd + "?";
+            mResult = mResult + " " + Pwd.Replace("?", "_mychr176_") + "?";
             
             return mResult + "<FinishedXML>";
         }
@@ -89,15 +89,15 @@ namespace LanviRia.Classes
             MaxSize = myArray[1].Trim();
             EmailsSent = myArray[2].Trim();
             RemainingMails = myArray[3].Trim();
-            ResponseString = myArray[4].Trim();
+            ResponseString = myArray[4].Replace("_mychr176_", "?").Trim();
             Report = myArray[5].Replace("_mychr176_", "?").Trim();
-            MessageToUser = myArray[6].Trim();
-            UserName = myArray[7].Trim();
+            MessageToUser = myArray[6].Replace("_mychr176_", "?").Trim();
+            UserName = myArray[7].Replace("_mychr176_", "?").Trim();
             JobID = myArray[8].Trim();
             IsTrialAccount = myArray[9].Trim();
             Logfile = myArray[10].Replace("_mychr176_", "?").Trim();
             UserEmail = myArray[11].Replace("_mychr176_", "?").Trim();
-            Pwd = myArray[12].Trim(); 
+            Pwd = myArray[12].Replace("_mychr176_", "?").Trim(); 
             ResponseString = ResponseString.Replace("_utfqm_", "?");
             Report = Report.Replace("_utfqm_","?");
             MessageToUser = MessageToUser.Replace("_utfqm_", "?");

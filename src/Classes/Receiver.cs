@@ -33,10 +33,11 @@ namespace LanviRia.Classes
         private Dictionary<string, string> mRecordFieldValues;
 
         /// <summary>
-        /// IDs in cursor order. The position itself is not stored: the move methods find it again
-        /// by searching this list for CurrentAddressID.
+        /// IDs in cursor order. CurrentPosition is the index of CurrentAddressID in it, so an ID
+        /// listed twice is visited twice.
         /// </summary>
         private List<Int32> AddressList { get; set; }
+        private int CurrentPosition { get; set; }
         public Int32 CurrentAddressID { get; private set; }
         private AddressView CurrentAddressObject { get; set; }
         /// <summary>
@@ -121,15 +122,14 @@ namespace LanviRia.Classes
         /// <summary>
         /// Example with IDs 10, 20, 30: on 20, index 1 becomes 2 and 30 is bound. On 30, index 3
         /// passes the end, so IsEOF is set and the cursor and its values stay on 30. With duplicate
-        /// IDs the search always lands on the first occurrence.
+        /// IDs each occurrence is visited in turn.
         /// </summary>
         public void MoveNext()
         {
             IsBOF = false;
-            int i = AddressList.FindIndex(a => a == CurrentAddressID);
-            // An empty list or an ID not in the list marks both ends, so loops that check either
-            // flag stop.
-            if (AddressList.Count == 0 || i == -1)
+            int i = CurrentPosition;
+            // An empty list marks both ends, so loops that check either flag stop.
+            if (AddressList.Count == 0)
             {
                 IsBOF = true;
                 IsEOF = true;
@@ -142,6 +142,7 @@ namespace LanviRia.Classes
                 if (!IsEOF)
                 {
                     CurrentAddressID = AddressList[i];
+                    CurrentPosition = i;
                     Bind();
                 }
             }
@@ -154,8 +155,8 @@ namespace LanviRia.Classes
         public void MovePrevious()
         {
             IsEOF = false;
-            int i = AddressList.FindIndex(a => a == CurrentAddressID);
-            if (AddressList.Count == 0 || i == -1)
+            int i = CurrentPosition;
+            if (AddressList.Count == 0)
             {
                 IsBOF = true;
                 IsEOF = true;
@@ -168,6 +169,7 @@ namespace LanviRia.Classes
                 if (!IsBOF)
                 {
                     CurrentAddressID = AddressList[i];
+                    CurrentPosition = i;
                     Bind();
                 }
             }
@@ -378,8 +380,8 @@ namespace LanviRia.Classes
             }
             // Example "A;;B": the empty middle entry is skipped and, if both fields exist, the
             // values read "a;b;" with a trailing semicolon. Names that match no field are dropped
-            // without notice, a null value adds only the semicolon, and a name listed twice makes
-            // Dictionary.Add throw.
+            // without notice, a null value adds only the semicolon, and a name listed twice is
+            // read twice.
             String[] curFields = SelectedFields.Split(new char[] { ';' });
             foreach (String curFieldName in curFields)
             {
@@ -391,7 +393,7 @@ namespace LanviRia.Classes
                 if (fi != null)
                 {
                     String sField = CurrentAddressObject.GetValue(fi) as String;
-                    mRecordFieldValues.Add(curFieldName, sField);
+                    mRecordFieldValues[curFieldName] = sField;
                     this.SelectedFieldValues += sField + ";";
                     this.SelectedFieldDisplayNames += fi.DisplayName + ";";
                 }

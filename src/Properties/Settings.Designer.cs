@@ -123,13 +123,24 @@ namespace LanviRia.Properties {
         }
         
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://www.locator.example/svinfo/alnedex4cobra/")]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://www.locator.example/svinfo/alnedex4cobra/")]
         public string LocatorUrl {
             get {
                 return ((string)(this["LocatorUrl"]));
             }
             set {
                 this["LocatorUrl"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://www.fallback.example/svinfo/alnedex4cobra/")]
+        public string LocatorFallbackUrl {
+            get {
+                return ((string)(this["LocatorFallbackUrl"]));
+            }
+            set {
+                this["LocatorFallbackUrl"] = value;
             }
         }
         

@@ -94,10 +94,10 @@ namespace LanviRia.Wnd
             }
             foreach (var link in links)
             {
-                // Drops the last character of each line, then removes the job markers. The
-                // JobID-specific forms go first so the whole query part is removed; any leftover
-                // bare "?job=" or "?j=" marker is removed after that.
-                string theLinkUrl = link.Substring(0, link.Length - 1);
+                // Removes the job markers from each line. The JobID-specific forms go first so the
+                // whole query part is removed; any leftover bare "?job=" or "?j=" marker is removed
+                // after that.
+                string theLinkUrl = link;
                 theLinkUrl = theLinkUrl.Replace("?j="+aJobID, "");
                 theLinkUrl = theLinkUrl.Replace("?job=" + aJobID, "");
                 theLinkUrl = theLinkUrl.Replace("?job=", "");
@@ -119,7 +119,11 @@ namespace LanviRia.Wnd
             string passwort = alnedexHelper.GetPassword();
             string alnedexDomain = new AlnedexHelper().GetAlnedexDomain();
 
-            AlnedexClient theAlnedexClient = new AlnedexHelper().GetAlnedexClient();
+            AlnedexClient theAlnedexClient = alnedexHelper.GetAlnedexClient();
+            if (theAlnedexClient == null)
+            {
+                return "Fehler: Links können nicht geladen werden - " + alnedexHelper.LastError;
+            }
             theAlnedexClient.UserName = userName;
             theAlnedexClient.Password = passwort;
             string clickedLinks = theAlnedexClient.RetrieveSpecialQuery(aJobID, "GetClickedLinks", "");
@@ -275,7 +279,12 @@ namespace LanviRia.Wnd
             string userName = alnedexHelper.GetUserName();
             string passwort = alnedexHelper.GetPassword();
 
-            AlnedexClient theAlnedexClient = new AlnedexHelper().GetAlnedexClient();
+            AlnedexClient theAlnedexClient = alnedexHelper.GetAlnedexClient();
+            if (theAlnedexClient == null)
+            {
+                XtraMessageBox.Show("Fehler: Daten können nicht geladen werden - " + alnedexHelper.LastError);
+                return "";
+            }
             theAlnedexClient.UserName = userName;
             theAlnedexClient.Password = passwort;
             string log = theAlnedexClient.RetrieveSpecialQuery(aJobID, aType, aLink);
@@ -291,8 +300,12 @@ namespace LanviRia.Wnd
         private void LLinks_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Picking a link also selects the matching radio button, so the choice in the combo
-            // box takes effect on Ok.
-            RBClicksOnLink.Checked = true;
+            // box takes effect on Ok. The placeholder shown without link data selects nothing,
+            // since the option is disabled then.
+            if (RBClicksOnLink.Enabled)
+            {
+                RBClicksOnLink.Checked = true;
+            }
         }
 
         protected override void Dispose(bool disposing)

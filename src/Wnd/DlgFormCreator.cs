@@ -49,9 +49,8 @@ namespace LanviRia.Wnd
         /// Lade die verfügbaren Personalisierungsfelder aus der Addresses-Tabelle in die Auswahllisten. 
         /// </summary>
         private void LoadPersonalizationFields() {
-            // SelectedFields is matched as a substring: a field counts as used when its logical
-            // name followed by ';' appears in it. For example, "Email;Name;" puts Email and Name
-            // into the used list.
+            // A field counts as used when its logical name is one of the ';'-separated entries of
+            // SelectedFields. For example, "Email;Name;" puts Email and Name into the used list.
             string selectedFields = LanviRia.Properties.Settings.Default.SelectedFields;
 
             // Display names become the visible text and logical names become the values, which
@@ -61,7 +60,7 @@ namespace LanviRia.Wnd
                 MyListBoxItem theField = new MyListBoxItem();
                 theField.Text = field.DisplayName;
                 theField.Value = field.LogicalName;
-                if (selectedFields.Contains(theField.Value + ";"))
+                if ((";" + selectedFields).Contains(";" + theField.Value + ";"))
                 {
                     lbUsedFields.Items.Add(theField);
                     continue;

@@ -210,6 +210,7 @@ namespace LanviRia.Wnd
                 catch (Exception ex)
                 {
                     string s = ex.ToString();
+                    DevExpress.XtraEditors.XtraMessageBox.Show("Fehler in Modul LoadSignUpFormList: " + s);
                 }
             }
         }
@@ -218,6 +219,7 @@ namespace LanviRia.Wnd
         {
             DlgFormCreator dlg = new DlgFormCreator();
             DialogResult result = dlg.ShowDialog();
+            dlg.Dispose();
             // On OK this dialog closes instead of reloading, so a newly created form appears only
             // the next time the list is opened.
             if (result == DialogResult.OK)

@@ -347,6 +347,7 @@ namespace LanviRia.Wnd
                 catch (Exception ex)
                 {
                     string s = ex.ToString();
+                    DevExpress.XtraEditors.XtraMessageBox.Show("Fehler in Modul LoadMailingsList: " + s);
                 }
             }
         }
@@ -548,6 +549,7 @@ namespace LanviRia.Wnd
                     DlgErgebnisImport dlg = new DlgErgebnisImport(jobid, Convert.ToInt32(receipients));
                     // The import dialog is shown with CobraMain.MainWindow as its owner.
                     DialogResult result = dlg.ShowDialog(CobraMain.MainWindow);
+                    dlg.Dispose();
                 }
             }
             catch (Exception ex)
@@ -567,6 +569,7 @@ namespace LanviRia.Wnd
 
                     DlgErgebnisRecherche dlg = new DlgErgebnisRecherche(jobid);
                     DialogResult result = dlg.ShowDialog();
+                    dlg.Dispose();
                     // An OK result from the research dialog closes this dialog as well.
                     if (result == DialogResult.OK)
                     {

@@ -46,7 +46,7 @@ namespace LanviRia.Wnd {
 
       foreach (FieldInfo myFieldInfo in TableInfo.Addresses.FieldCollection) {
         if ((myFieldInfo.Membership & MemberOfField.EMail) == MemberOfField.EMail) {
-          Condition += myFieldInfo.LogicalName + " LIKE '" + EscapedAddress + "' OR ";
+          Condition += myFieldInfo.LogicalName + " = '" + EscapedAddress + "' OR ";
         }
       }
 
@@ -124,10 +124,12 @@ namespace LanviRia.Wnd {
           LImportProgress.Text = PBImportProgress.Value + " von " + ResultRowCount + "     ";
           Application.DoEvents();
           string[] myResultArray = myResultRow.Split(new char[] { ';' });
-          // Short rows are reported and skipped; ShowSettings switches to the settings view but
-          // the loop goes on, and the next iteration shows the progress panel again.
+          // Short rows are reported and skipped; the settings view is shown for the message but the
+          // loop goes on with Import still disabled and a pending cancel kept, and the next
+          // iteration shows the progress panel again.
           if (myResultArray.Length < 3) {
-            ShowSettings();
+            PImportProgress.Visible = false;
+            PImportSettings.Visible = true;
             XtraMessageBox.Show("Der Eintrag '" + myResultRow + "' hat kein gültiges Format und wird deswegen nicht importiert.");
             continue;
           }

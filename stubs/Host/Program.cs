@@ -26,6 +26,7 @@ namespace Host
             CobraMain.OpenDatabase(Path.GetFullPath(myFile));
             // points the plug-in at the mailing service stand-in named in App.config
             LanviRia.Properties.Settings.Default.LocatorUrl = ConfigurationManager.AppSettings["LocatorUrl"];
+            LanviRia.Properties.Settings.Default.LocatorFallbackUrl = ConfigurationManager.AppSettings["LocatorFallbackUrl"];
             LanviRia.Properties.Settings.Default.AlnedexDomain = ConfigurationManager.AppSettings["AlnedexDomain"];
             Application.EnableVisualStyles();
             HostWindow myWindow = new HostWindow();

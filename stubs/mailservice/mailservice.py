@@ -2,14 +2,15 @@
 """Stand-in for the newsletter mailing service ("News & Mail Service") that the plug-in's
 AlnedexClient, AlnedexHelper and AlnedexBrowser talk to. It is a plain local replacement, written
 from the client's code: RDXML commands over plain TCP and over TLS, the locator files rds.htm and
-rds_ssl.htm, the tracking, removal, complaint and sign-up pages, and the web pages the plug-in
+rds_ssl.htm (also over HTTPS), the tracking, removal, complaint and sign-up pages, and the web pages the plug-in
 opens with a login token. It answers from its own state (kept in WORK/state.json) and delivers
 mailings at a set pace; nothing is really mailed: each recipient's merged copy is kept and can be
 read at /debug/message?job=ID&email=E.
 
-python3 mailservice.py --http 8080 --tcp 8081 --tls 8082 --work DIR \
+python3 mailservice.py --http 8080 --https 8083 --tcp 8081 --tls 8082 --work DIR \
     --account user:password:level:credits [--pace 0.5] [--cert-name mailservice.test]
-The TLS certificate is WORK/cert.pem (made by openssl at the first start); trust it with
+The TLS certificate is WORK/cert.pem (made by openssl at the first start, for the name and for
+localhost, the HTTPS server's name); trust it with
 `cert-sync --user WORK/cert.pem`.
 """
 import argparse, base64, html, json, os, re, secrets, socketserver, ssl, subprocess, threading, time
@@ -45,8 +46,8 @@ def save():
 
 
 def clean(s):
-    """Text for a `;`-separated row inside MessageToUser: no separators, no raw `?`."""
-    return str(s).replace(";", ",").replace("?", "").replace("|", "/").replace("\r", " ").replace("\n", " ")
+    """Text for a `;`-separated row inside MessageToUser: no separators."""
+    return str(s).replace(";", ",").replace("|", "/").replace("\r", " ").replace("\n", " ")
 
 
 def b64word(s):
@@ -124,7 +125,8 @@ def rows_of(fields, rlist):
 def job_row(j, sep):
     parts = [len(j["rows"]), j["status"], clean(j["from"]), j["submit"], j["ip"]]
     if sep == ";":
-        return ";".join(str(p) for p in parts + [b64word(j["subject"]), j["id"], b64word(j["subject"])])
+        subject = j["subject"] if j["subject"].startswith("=?UTF-8?B?") else b64word(j["subject"])  # kept as sent when encoded
+        return ";".join(str(p) for p in parts + [subject, j["id"], subject])
     return "|".join(str(p) for p in parts + [clean(j["subject"]), clean(j["subject"])])
 
 
@@ -328,7 +330,7 @@ def special(job, name, param):
         for e in ev:
             if e["type"] == "Click" and e["url"] not in links:
                 links.append(e["url"])
-        rep = "\n".join(l + ";" for l in links)
+        rep = "\n".join(links)
     elif name == "CobraViewsResult":
         rep = addr_lines((e["email"], e["time"]) for e in ev if e["type"] == "View")
     elif name == "CobraClicksOnAnyLink":
@@ -343,7 +345,7 @@ def special(job, name, param):
 
 
 NAMES = ["Command", "UserName", "Password", "UserEmailAddress", "Fields", "Logfile", "Message", "MacAddress",
-         "Name", "NewPassword", "JobID", "JobID2", "RecipientList", "EUVersion"]
+         "Name", "NewPassword", "JobID", "RecipientCount", "RecipientList", "EUVersion"]
 OUT = ["MaxMails", "MaxSize", "EmailsSent", "RemainingMails", "ResponseString", "Report", "MessageToUser",
        "UserName", "JobID", "IsTrialAccount", "Logfile", "UserEmail", "Pwd"]
 
@@ -357,7 +359,7 @@ def rdxml(data, ip):
     except Exception as e:  # a stand-in answers a fault instead of dropping the connection
         r = {"ResponseString": "Failed", "MessageToUser": clean(repr(e))}
     r = {k: str(v) for k, v in r.items()}
-    for k in ("Report", "Logfile", "UserEmail"):
+    for k in ("ResponseString", "Report", "MessageToUser", "UserName", "Logfile", "UserEmail", "Pwd"):
         r[k] = r.get(k, "").replace("?", "_mychr176_")
     for k in ("MaxMails", "MaxSize", "EmailsSent", "RemainingMails"):
         r.setdefault(k, "0")
@@ -545,6 +547,7 @@ def main():
     global A, S
     ap = argparse.ArgumentParser(description="Stand-in for the newsletter mailing service")
     ap.add_argument("--http", type=int, required=True)
+    ap.add_argument("--https", type=int, required=True)
     ap.add_argument("--tcp", type=int, required=True)
     ap.add_argument("--tls", type=int, required=True)
     ap.add_argument("--work", required=True)
@@ -566,7 +569,7 @@ def main():
     cert, key = os.path.join(A.work, "cert.pem"), os.path.join(A.work, "key.pem")
     if not os.path.exists(cert):
         subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-keyout", key, "-out", cert,
-                        "-days", "3650", "-subj", "/CN=" + A.cert_name, "-addext", "subjectAltName=DNS:" + A.cert_name],
+                        "-days", "3650", "-subj", "/CN=" + A.cert_name, "-addext", "subjectAltName=DNS:%s,DNS:localhost" % A.cert_name],
                        check=True, capture_output=True)
     ctx = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
     ctx.load_cert_chain(cert, key)
@@ -575,13 +578,16 @@ def main():
         s = RDServer(("127.0.0.1", port), RDHandler)
         s.tls, s.ctx = tls, ctx
         servers.append(s)
-    web = ThreadingHTTPServer(("127.0.0.1", A.http), Web)
-    web.daemon_threads = True
-    servers.append(web)
+    for port, tls in ((A.http, False), (A.https, True)):
+        web = ThreadingHTTPServer(("127.0.0.1", port), Web)
+        web.daemon_threads = True
+        if tls:
+            web.socket = ctx.wrap_socket(web.socket, server_side=True)
+        servers.append(web)
     for s in servers:
         threading.Thread(target=s.serve_forever, daemon=True).start()
     threading.Thread(target=deliverer, daemon=True).start()
-    print("mailservice ready http=%d tcp=%d tls=%d cert=%s" % (A.http, A.tcp, A.tls, cert), flush=True)
+    print("mailservice ready http=%d https=%d tcp=%d tls=%d cert=%s" % (A.http, A.https, A.tcp, A.tls, cert), flush=True)
     try:
         while True:
             time.sleep(3600)

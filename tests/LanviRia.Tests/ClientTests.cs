@@ -3,8 +3,12 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using LanviRia.Classes;
 using Xunit;
 
@@ -101,6 +105,29 @@ namespace LanviRia.Tests
         }
 
         [Fact]
+        public void MimeCodeEmbedsTheFoldersImagesInShortLinesAndEncodesTextOnRequest()
+        {
+            // the image folder is named without a trailing backslash and also holds a file that is no image
+            string myImages = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + "\\bilder";
+            Directory.CreateDirectory(myImages);
+            File.WriteAllBytes(Path.Combine(myImages, "foto.jpg"), new byte[600]);
+            File.WriteAllBytes(Path.Combine(myImages, "Thumbs.db"), new byte[50]);
+            MessageDefinition myMessage = Message("Grüße aus Köln");
+            myMessage.HtmlText = "<html><body><img src=\"bilder/foto.jpg\"></body></html>";
+            myMessage.PlainText = "Schöne Grüße";
+            myMessage.HTMLImageLocationFolder = myImages;
+            myMessage.EncodeBase64 = true;
+
+            string myMime = myMessage.GetMimeCode();
+
+            Assert.Contains("src=\"cid:foto.jpg\"", myMime);
+            Assert.DoesNotMatch("[A-Za-z0-9+/=]{77}", myMime);
+            Assert.DoesNotMatch("------=_MSG_PART_1\r?\n(?!Content-Type)", myMime);
+            Assert.Contains("Subject: =?UTF-8?B?" + Convert.ToBase64String(Encoding.UTF8.GetBytes("Grüße aus Köln")) + "=?=", myMime);
+            Assert.Contains("base64" + Environment.NewLine + Environment.NewLine + Convert.ToBase64String(Encoding.UTF8.GetBytes("Schöne Grüße")), myMime);
+        }
+
+        [Fact]
         public void TrackingRemovalsAndComplaintsAreRecordedAndRemovedAddressesAreNotMailedAgain()
         {
             AlnedexClient myClient = Client();
@@ -174,6 +201,60 @@ namespace LanviRia.Tests
             myClient.RetrieveAccountStat();
             Assert.True(myClient.HasError());
             Assert.Equal("Login failed", myClient.GetErrorDetails());
+        }
+
+        [Fact]
+        public void FallbackLocatorGivesTheTlsPortAndACutReplyEndsInAnError()
+        {
+            mService.UseSettings(true);
+            try
+            {
+                Properties.Settings.Default.LocatorUrl = "https://localhost:1/svinfo/alnedex4cobra/";
+                AlnedexClient myTlsClient = Client();
+                Assert.Equal(mService.TlsPort, myTlsClient.SSLPort);
+                Assert.Equal(mService.CertName, myTlsClient.AutothenticationCertificateName);
+                Assert.Equal(ServiceFixture.Credits, myTlsClient.RetrieveAccountStat().TotalEmailCredits);
+            }
+            finally
+            {
+                mService.UseSettings(false);
+            }//try
+
+            // a server that sends the start of a reply and closes the connection
+            TcpListener myListener = new TcpListener(IPAddress.Loopback, 0);
+            myListener.Start();
+            Task.Run(() =>
+            {
+                using (TcpClient myPeer = myListener.AcceptTcpClient())
+                {
+                    NetworkStream myStream = myPeer.GetStream();
+                    string myRequest = "";
+                    while (!myRequest.Contains("<FinishedXMLStream>"))
+                    {
+                        byte[] myBuffer = new byte[4096];
+                        myRequest += Encoding.UTF8.GetString(myBuffer, 0, myStream.Read(myBuffer, 0, myBuffer.Length));
+                    }//while
+                    byte[] myStart = Encoding.UTF8.GetBytes("<RDXML> 10?");
+                    myStream.Write(myStart, 0, myStart.Length);
+                }//using
+            });
+            AlnedexClient myClient = new AlnedexClient { ServerIP = "127.0.0.1", ServerPort = ((IPEndPoint)myListener.LocalEndpoint).Port,
+                UserName = ServiceFixture.UserName, Password = ServiceFixture.Password, Timeout = 1000 };
+            Assert.True(Task.Run(() => myClient.RetrieveAccountStat()).Wait(20000));
+            Assert.True(myClient.HasError());
+            myListener.Stop();
+        }
+
+        [Fact]
+        public void CommandAndReplyFieldsKeepTheirPlaces()
+        {
+            string[] myFields = new RDXMLCommand { JobID = "7", RecipientCount = "3" }.ToXMLString().Split('°');
+            RDXMLResponse mySent = new RDXMLResponse { ResponseString = "Wirklich?", MessageToUser = "Was nun?", UserName = "wer?", JobID = "7", Pwd = "a?b" };
+            RDXMLResponse myRead = new RDXMLResponse();
+            myRead.CreateFromCrudeString(mySent.ToCrudeString());
+
+            Assert.Equal(new[] { "7", "3" }, new[] { myFields[10].Trim(), myFields[11].Trim() });
+            Assert.Equal(new[] { "Wirklich?", "Was nun?", "wer?", "7", "a?b" }, new[] { myRead.ResponseString, myRead.MessageToUser, myRead.UserName, myRead.JobID, myRead.Pwd });
         }
 
         [Fact]
@@ -263,6 +344,9 @@ namespace LanviRia.Tests
             Assert.Equal(1, mySecond.RecordCount);
             Assert.True(myFirst.ImportFileCategoryID > 0);
             Assert.Equal(myFirst.ImportFileCategoryID, mySecond.ImportFileCategoryID);
+            string myMany = string.Concat(Enumerable.Range(1, 33000).Select(i => "k" + i + "@firma.example;\r\n"));
+            Assert.Equal(33000, myClient.ImportContacts("Email;", myMany, "Messe 2025").RecordCount);
+            Assert.False(myClient.HasError());
         }
 
         [Fact]

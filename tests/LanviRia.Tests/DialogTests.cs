@@ -160,7 +160,7 @@ namespace LanviRia.Tests
             int myAnna = HostDatabase.AddAddress("anna@firma.example");
             int myBert = HostDatabase.AddAddress("bert@firma.example");
             int myCarl = HostDatabase.AddAddress("carl@firma.example");
-            HostDatabase.AddAddress("dora@firma.example");
+            int myDora = HostDatabase.AddAddress("dora@firma.example");
             string myJobID = mService.Send("Recherche", "Finished", "anna@firma.example;" + myAnna, "bert@firma.example;" + myBert, "carl@firma.example;" + myCarl);
             foreach (string myEmail in new[] { "anna@firma.example", "carl@firma.example" })
             {
@@ -183,6 +183,14 @@ namespace LanviRia.Tests
             myLinks.SelectedIndex = 0;
             UI.Find<Button>(myDialog, "Bok").PerformClick();
             Assert.Equal(new[] { Convert.ToString(myBert) }, HostDatabase.QueriedIDs());
+
+            // a job without clicks: Ok searches the opens, not the placeholder link
+            string myViewedJobID = mService.Send("Nur gelesen", "Finished", "dora@firma.example;" + myDora);
+            mService.Get(Regex.Match(mService.Get("/debug/message?job=" + myViewedJobID + "&email=dora@firma.example"), "http://[^\"]*/tu/t\\.aspx[^\"]*").Value);
+            myDialog = new DlgErgebnisRecherche(myViewedJobID);
+            myDialog.Show();
+            UI.Find<Button>(myDialog, "Bok").PerformClick();
+            Assert.Equal(new[] { Convert.ToString(myDora) }, HostDatabase.QueriedIDs());
         }
     }
 }

@@ -38,7 +38,7 @@ namespace LanviRia.Tests
         [Fact]
         public void FormsListShowsTheServicesFormWithItsEntries()
         {
-            string myHeading = "Liste " + Guid.NewGuid().ToString("N");
+            string myHeading = "Wer liest mit? " + Guid.NewGuid().ToString("N");
             string myID = CreateFormAtService(myHeading);
             mService.Get("/form.aspx?id=" + myID + "&Email=leser@example.com");
 
@@ -50,6 +50,22 @@ namespace LanviRia.Tests
             Assert.True(UI.Find<Button>(myDialog, "bEditForm").Enabled);
             Assert.True(UI.Find<Button>(myDialog, "bImportData").Enabled);
             myDialog.Close();
+
+            // a refused login is shown once and closes the list
+            Properties.Settings.Default.Password = "falsch";
+            XtraMessageBox.AutoAnswer = DialogResult.OK;
+            try
+            {
+                myDialog = new DlgForms();
+                myDialog.ShowDialog();
+                Assert.False(myDialog.Visible);
+                Assert.Equal("Login failed", XtraMessageBox.LastText);
+            }
+            finally
+            {
+                XtraMessageBox.AutoAnswer = null;
+                mService.UseSettings(false);
+            }//try
         }
 
         [Fact]

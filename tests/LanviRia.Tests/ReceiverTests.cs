@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using LanviRia.Classes;
 using LanviRia.Properties;
 using Xunit;
@@ -11,7 +12,7 @@ namespace LanviRia.Tests
         public void EmailQueryBindsRecordAndSetKeywordTagsIt()
         {
             HostDatabase.CreateFresh();
-            HostDatabase.AddAddress("other@example.com", null, "Otto", "Anders");
+            int myOther = HostDatabase.AddAddress("other@example.com", null, "Otto", "Anders");
             int myID = HostDatabase.AddAddress("max@example.com", "max.privat@example.org", "Max", "Muster", "Muster GmbH");
             Settings.Default.Priority1EmailField = "EMail2";
             try
@@ -27,6 +28,19 @@ namespace LanviRia.Tests
 
                 Assert.Equal("", myReceiver.SetKeyword("Newsletter.Abmeldung.7"));
                 Assert.Equal(new[] { "Newsletter.Abmeldung.7" }, HostDatabase.KeywordsOf(myID));
+
+                // an ID listed twice is visited twice, then the cursor ends
+                Receiver myCursor = new Receiver(new List<int> { myID, myOther, myID });
+                List<int> myVisited = new List<int> { myCursor.CurrentAddressID };
+                for (int i = 0; i < 10 && !myCursor.IsEOF; i++)
+                {
+                    myCursor.MoveNext();
+                    if (!myCursor.IsEOF)
+                    {
+                        myVisited.Add(myCursor.CurrentAddressID);
+                    }//if
+                }//for
+                Assert.Equal(new[] { myID, myOther, myID }, myVisited);
             }
             finally
             {

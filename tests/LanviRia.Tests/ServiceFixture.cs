@@ -17,7 +17,7 @@ namespace LanviRia.Tests
         public const string UserName = "demo";
         public const string Password = "geheim";
         public const int Credits = 1000;
-        public readonly int HttpPort = FreePort(), TcpPort = FreePort(), TlsPort = FreePort();
+        public readonly int HttpPort = FreePort(), HttpsPort = FreePort(), TcpPort = FreePort(), TlsPort = FreePort();
         public readonly string WorkDir = Path.Combine(Path.GetTempPath(), "mailservice-" + Guid.NewGuid().ToString("N"));
         public readonly string CertPath, CertName = "mailservice-" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".test";
         private readonly Process mService;
@@ -26,8 +26,8 @@ namespace LanviRia.Tests
         {
             CertPath = Path.Combine(WorkDir, "cert.pem");
             ProcessStartInfo myStart = new ProcessStartInfo("python3", string.Format(
-                "\"{0}\" --http {1} --tcp {2} --tls {3} --work \"{4}\" --account {5}:{6}:1:{7} --pace 0.4 --cert-name {8}",
-                Path.Combine(UI.RepoRoot(), "stubs", "mailservice", "mailservice.py"), HttpPort, TcpPort, TlsPort, WorkDir, UserName, Password, Credits, CertName));
+                "\"{0}\" --http {1} --https {9} --tcp {2} --tls {3} --work \"{4}\" --account {5}:{6}:1:{7} --pace 0.4 --cert-name {8}",
+                Path.Combine(UI.RepoRoot(), "stubs", "mailservice", "mailservice.py"), HttpPort, TcpPort, TlsPort, WorkDir, UserName, Password, Credits, CertName, HttpsPort));
             myStart.UseShellExecute = false;
             myStart.RedirectStandardOutput = true;
             mService = Process.Start(myStart);
@@ -44,7 +44,8 @@ namespace LanviRia.Tests
         public void UseSettings(bool aUseSSL)
         {
             Properties.Settings mySettings = Properties.Settings.Default;
-            mySettings.LocatorUrl = "http://127.0.0.1:" + HttpPort + "/svinfo/alnedex4cobra/";
+            mySettings.LocatorUrl = "https://localhost:" + HttpsPort + "/svinfo/alnedex4cobra/";
+            mySettings.LocatorFallbackUrl = mySettings.LocatorUrl;
             mySettings.AlnedexDomain = "http://127.0.0.1:" + HttpPort;
             mySettings.UserName = UserName;
             mySettings.Password = Password;
