@@ -260,10 +260,8 @@ public string ProxyServer
             if (tResponseObject.ResponseString == "RDListOfForms")
             {
                 string[] tForms = tResponseObject.MessageToUser.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                string tLine = null;
-                foreach (string tloopVariable in tForms)
+                foreach (string tLine in tForms)
                 {
-                    tLine = tloopVariable;
                     FormInformation tForm = new FormInformation();
                     if (!string.IsNullOrWhiteSpace(tLine))
                     {
@@ -289,7 +287,7 @@ public string ProxyServer
                     }//if (!string.IsNullOrWhiteSpace(tLine))
 
 
-                }//foreach (string tloopVariable in tForms)
+                }//foreach (string tLine in tForms)
 
 
             }
@@ -322,10 +320,8 @@ public string ProxyServer
             if (tResponseObject.ResponseString == "RDListOfFormSubmissions")
             {
                 string[] tSubmissions = tResponseObject.MessageToUser.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                string tLine = null;
-                foreach (string tloopVariable in tSubmissions)
+                foreach (string tLine in tSubmissions)
                 {
-                    tLine = tloopVariable;
                     FormSubmission tSubmission = new FormSubmission();
                     if (!string.IsNullOrWhiteSpace(tLine))
                     {
@@ -359,7 +355,7 @@ public string ProxyServer
                     }//if (!string.IsNullOrWhiteSpace(tLine))
 
 
-                }//foreach (string tloopVariable in tSubmissions)
+                }//foreach (string tLine in tSubmissions)
 
 
             }
@@ -392,10 +388,8 @@ public string ProxyServer
             if (tResponseObject.ResponseString == "RDListOfJobs")
             {
                 string[] tJobs = tResponseObject.MessageToUser.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                string tLine = null;
-                foreach (string tloopVariable in tJobs)
+                foreach (string tLine in tJobs)
                 {
-                    tLine = tloopVariable;
                     JobInformation tJobInfo = new JobInformation();
                     if (!string.IsNullOrWhiteSpace(tLine))
                     {
@@ -422,7 +416,7 @@ public string ProxyServer
                     }//if (!string.IsNullOrWhiteSpace(tLine))
 
 
-                }//foreach (string tloopVariable in tJobs)
+                }//foreach (string tLine in tJobs)
 
 
             }
@@ -468,11 +462,9 @@ public string ProxyServer
             if (tResponseObject.ResponseString == "RDGetClicksViewsOk")
             {
                 string[] tLines = tResponseObject.Report.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                string tLine = null;
                 string[] tCategories = null;
-                foreach (string tloopVariable in tLines)
+                foreach (string tLine in tLines)
                 {
-                    tLine = tloopVariable;
                     TrackingLogItem tItem = new TrackingLogItem();
 
                     tCategories = tLine.Split(new char[] { ';' });
@@ -485,7 +477,7 @@ public string ProxyServer
                         tRetVal.Add(tItem);
                     }//if
                     
-                }//foreach (string tloopVariable in tLines)
+                }//foreach (string tLine in tLines)
                 return tRetVal;
 
             }
@@ -544,11 +536,9 @@ public string ProxyServer
             if (tResponseObject.ResponseString == "Report retrieved successfully")
             {
                 string[] tLines = tResponseObject.Report.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                string tLine = null;
                 string[] tCategories = null;
-                foreach (string tloopVariable in tLines)
+                foreach (string tLine in tLines)
                 {
-                    tLine = tloopVariable;
                     DeliveryLogItem tItem = new DeliveryLogItem();
                     tCategories = tLine.Split(new char[] { ';' });
                     if (tCategories.Length == 5)
@@ -561,7 +551,7 @@ public string ProxyServer
                         tRetVal.Add(tItem);
                     }//if
 
-                }//foreach (string tloopVariable in tLines)
+                }//foreach (string tLine in tLines)
 
                 return tRetVal;
 
@@ -1217,11 +1207,9 @@ public string ProxyServer
                 if (tResponseObject.ResponseString == "RetDoNotEmailOk")
                 {
                     string[] tLines = tResponseObject.Report.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                    string tLine = null;
 
-                    foreach (string tloopVariable in tLines)
+                    foreach (string tLine in tLines)
                     {
-                        tLine = tloopVariable;
                         string[] tCategories = tLine.Split(new char[] { ';' });
 
                         if (tCategories.Length == 6)
@@ -1238,7 +1226,7 @@ public string ProxyServer
                             }// if (tListItem.Type != "InvUser")
                         }//if (tCategories.Length == 6)
 
-                    }//foreach (string tloopVariable in tLines)
+                    }//foreach (string tLine in tLines)
                     
                     return tRetVal;
                 }

@@ -223,7 +223,6 @@ namespace LanviRia.Classes
             anAttachmentString="";
 
             string[] myFileNames = Directory.GetFiles(this.HTMLImageLocationFolder);
-            string myFileName=null;
             string myContentInfo = null;
             string myFileAttachmentString=null;
             string myReducedFileName = null;
@@ -232,9 +231,8 @@ namespace LanviRia.Classes
 
             string myFolderName = myLocationArray[myLocationArray.Length - 1];
             
-            foreach(String aFilename in myFileNames)
+            foreach(String myFileName in myFileNames)
             {
-                myFileName = aFilename;
                 myReducedFileName = Path.GetFileName(myFileName); 
                 anHTMLText = anHTMLText.Replace(myFolderName + "/" + myReducedFileName, "cid:" + myReducedFileName);
                 myContentInfo = GetContentTypeInfo(myReducedFileName);
