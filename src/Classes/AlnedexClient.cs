@@ -383,8 +383,6 @@ public string ProxyServer
 
             tResponseObject = this.SendCommand(tCommandObject);
 
-            AccountStatus tAccountStatObject = new AccountStatus();
-
             if (tResponseObject.ResponseString == "RDListOfJobs")
             {
                 string[] tJobs = tResponseObject.MessageToUser.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
@@ -492,7 +490,6 @@ public string ProxyServer
 
        public string RetrieveSpecialQuery(string aJobID, string aSpecialQuery, string aSpecialQueryParameter)
         {
-            List<string> tRetVal = new List<string>();
             RDXMLCommand tCommandObject = new RDXMLCommand();
             
             tCommandObject.EUVersion = this.ApplicationName;
@@ -712,27 +709,23 @@ public string ProxyServer
                 byte[] tData = Encoding.UTF8.GetBytes(aCommand.ToXMLString());
 
                 //wait for write availability
-                int i = 0;
                 while (!sslStream.CanWrite)
                 {
                     System.Threading.Thread.Sleep(10);
-                    i = i + 10;
                 }//while(!sslStream.CanWrite)
 
                 sslStream.Write(tData);
                 sslStream.Flush();
 
-                i = 0;
                 string tResult = "";
                 while (!sslStream.CanRead)
                 {
                     System.Threading.Thread.Sleep(10);
-                    i = i + 10;
                 }//while(!sslStream.CanRead)
 
 
 
-                bool tReadSuccess = ReadSSLResponse(sslStream, ref tResult);
+                ReadSSLResponse(sslStream, ref tResult);
                 client.Close();
                 sslStream.Close();
                 tRetVal.CreateFromCrudeString(tResult);
@@ -832,22 +825,18 @@ public string ProxyServer
                 byte[] tData = Encoding.UTF8.GetBytes(aCommand.ToXMLString());
 
                 //wait for write availability
-                int i = 0;
                 while (!tStream.CanWrite)
                 {
                     System.Threading.Thread.Sleep(10);
-                    i = i + 10;
                 }//while(!tStream.CanWrite)
 
                 tStream.Write(tData,0,tData.Length);
                 tStream.Flush();
 
-                i = 0;
                 string tResult = "";
                 while (!tStream.CanRead)
                 {
                     System.Threading.Thread.Sleep(10);
-                    i = i + 10;
                 }//while(!tStream.CanRead)
 
                 client.Close();
@@ -909,8 +898,7 @@ public string ProxyServer
                     //remote node is connected
                     if (tSockErrorCode == 0 & tServerSocket.Connected == true)
                     {
-                        Byte[] bytesReceived = new Byte[16001];
-                        bytesReceived = new Byte[16001];//socket read buffer, maximum is 16KB
+                        Byte[] bytesReceived = new Byte[16001];//socket read buffer, maximum is 16KB
                         Decoder tDecoder = Encoding.UTF8.GetDecoder();//keeps a character split between two reads
 
                         LogCall("Alnedex.SendCommand: Begin of transmission to " + this.ServerIP);
@@ -1045,9 +1033,6 @@ public string ProxyServer
                 Debug.Print("{0,-20:yyyy-MM-dd HH:mm}{1,-20:yyyy-MM-dd HH:mm}{2,-12}{3}",
                 local, utc, tOffset, tz.IsDaylightSavingTime(utc));
 
-                string tYear = t.Year.ToString();
-                string tMonth = t.Month.ToString();
-                string tDay = t.Day.ToString();
                 string tDateTime = utc.ToString("HH:mm yyyy/dd/MM");
 
                 return tDateTime;

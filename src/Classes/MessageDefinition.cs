@@ -94,8 +94,7 @@ namespace LanviRia.Classes
                 string outvalue = Convert.ToBase64String(bytes, includeISO ? Base64FormattingOptions.None : Base64FormattingOptions.InsertLineBreaks);
                 if (includeISO)
                 {
-                    string outvalue2 = "=?UTF-8?B?" + outvalue + "=?=";
-                    return outvalue2;
+                    return "=?UTF-8?B?" + outvalue + "=?=";
 
                 }
                 else

@@ -189,7 +189,6 @@ namespace LanviRia.Classes
                 contact.SetMemberValue("ART", "EA");
                 contact.SetMemberValue("NOTES0", text);
                 contact.SetMemberValue("CREATEDBY", usermanagement.CurrentUser.Shortname);
-                String createBy = contact.GetMemberValue<String>("NOTES0");
                 // The nested unit only hands its changes to the default unit. The second commit is
                 // the one that writes them, so both commits are needed, in this order.
                 nested.CommitChanges();
@@ -275,7 +274,6 @@ namespace LanviRia.Classes
             {
                 if(CurrentAddressObject != null)
                 {
-                    FieldInfo field = FindFieldByDisplayName("Newsletter");
                     // Writes "Nein", the same value Bind reads back as unsubscribed.
                     CurrentAddressObject.SetMemberValue("Newsletter", "Nein");
                     CurrentAddressObject.Save();

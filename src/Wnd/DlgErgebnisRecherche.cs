@@ -117,7 +117,6 @@ namespace LanviRia.Wnd
 
             string userName = alnedexHelper.GetUserName();
             string passwort = alnedexHelper.GetPassword();
-            string alnedexDomain = new AlnedexHelper().GetAlnedexDomain();
 
             AlnedexClient theAlnedexClient = alnedexHelper.GetAlnedexClient();
             if (theAlnedexClient == null)

@@ -240,7 +240,6 @@ namespace LanviRia.Wnd
                 if (lvForms.SelectedItems.Count == 1)
                 {
                     ListViewItem item = lvForms.SelectedItems[0];
-                    string id = item.Text;
                     string signups = item.SubItems[2].Text;
 
                     bEditForm.Enabled = true;
@@ -267,7 +266,6 @@ namespace LanviRia.Wnd
                 // nothing selected the index throws and the message below is shown.
                 ListViewItem item = lvForms.SelectedItems[0];
                 string id = item.Text;
-                string signups = item.SubItems[1].Text;
 
                 Classes.AlnedexBrowser alnedex = new AlnedexBrowser();
                 alnedex.EditForm(id);

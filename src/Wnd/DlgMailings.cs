@@ -394,7 +394,6 @@ namespace LanviRia.Wnd
                 if (lvJobs.SelectedItems.Count == 1)
                 {
                     ListViewItem item = lvJobs.SelectedItems[0];
-                    string jobid = item.Text;
                     // Matches the German display text written by LoadMailingsList, not the raw
                     // server status.
                     string status = item.SubItems[3].Text;
@@ -548,7 +547,7 @@ namespace LanviRia.Wnd
 
                     DlgErgebnisImport dlg = new DlgErgebnisImport(jobid, Convert.ToInt32(receipients));
                     // The import dialog is shown with CobraMain.MainWindow as its owner.
-                    DialogResult result = dlg.ShowDialog(CobraMain.MainWindow);
+                    dlg.ShowDialog(CobraMain.MainWindow);
                     dlg.Dispose();
                 }
             }

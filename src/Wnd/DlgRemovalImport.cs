@@ -215,8 +215,6 @@ namespace LanviRia.Wnd {
 
       // Must create additional statement as single string as otherwise
       // all cond. variables would need to be uniquely named, e.g. anEmailAddress etc.
-      List<string> myCond = new List<string>();
-      myCond.Add(anEmailAddress);
 
 
       // ---------------------------------- Query for Cobra records ---------------------
