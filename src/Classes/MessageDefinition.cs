@@ -324,7 +324,7 @@ namespace LanviRia.Classes
             if (this.TrackClicks)
             {
                 aHTMLText = aHTMLText.Replace("href=h", "href=http://" + Host + "/tu/tr.aspx?ID=[=RDJOBID]&LEA=" + mLinkTo + "&T=h");
-                aHTMLText = aHTMLText.Replace("href=\"", "href=\"http://" + Host + "/tu/tr.aspx?ID=[=RDJOBID]&LEA=" + mLinkTo + "&T=\"" ?? "");
+                aHTMLText = aHTMLText.Replace("href=\"", "href=\"http://" + Host + "/tu/tr.aspx?ID=[=RDJOBID]&LEA=" + mLinkTo + "&T=\"");
                 aHTMLText = aHTMLText.Replace("&T=\"", "&T=");
             }
 

@@ -291,7 +291,7 @@ namespace LanviRia.Classes
         {
             UnitOfWork uof = CobraMain.UnitOfWorkProvider.DefaultUnitOfWork;
             DevExpress.Data.Filtering.CriteriaOperator op = DevExpress.Data.Filtering.CriteriaOperator.Parse(aQueryString);
-            Address address = (Address)uof.FindObject<Address>(op);
+            Address address = uof.FindObject<Address>(op);
             if(address == null)
             {
                 return;
@@ -304,7 +304,7 @@ namespace LanviRia.Classes
 		{
             // The ID must exist as an address view, because every read below calls GetValue on
             // this object.
-            CurrentAddressObject = ((UnitOfWork)CobraMain.UnitOfWorkProvider.DefaultUnitOfWork).GetObjectByKey<Cobra.Common.Database.Data.AddressView>(CurrentAddressID);
+            CurrentAddressObject = CobraMain.UnitOfWorkProvider.DefaultUnitOfWork.GetObjectByKey<Cobra.Common.Database.Data.AddressView>(CurrentAddressID);
             // The e-mail values are reset first, so a record without mail never keeps the previous
             // record's address. Name, company, salutation and the unsubscribe flag are overwritten
             // only when their field exists.
