@@ -169,9 +169,7 @@ public string ProxyServer
             tCommandObject.Password = this.Password;
             
             
-            RDXMLResponse tResponseObject = null;
-
-            tResponseObject = this.SendCommand(tCommandObject);
+            RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
             
             AccountStatus tRetVal = new AccountStatus();
             if (tResponseObject.ResponseString == "Here are the Account Stats")
@@ -207,9 +205,7 @@ public string ProxyServer
             tCommandObject.Password = this.Password;
             tCommandObject.JobID = aContactID;
             tCommandObject.Fields = aListOfFields;
-            RDXMLResponse tResponseObject = null;
-
-            tResponseObject = this.SendCommand(tCommandObject);
+            RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
             if (tResponseObject.ResponseString == "RDContactData")
             {
@@ -253,9 +249,7 @@ public string ProxyServer
             tCommandObject.Password = this.Password;
             tCommandObject.Message = aStartTimeDate;
 
-            RDXMLResponse tResponseObject = null;
-
-            tResponseObject = this.SendCommand(tCommandObject);
+            RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
             if (tResponseObject.ResponseString == "RDListOfForms")
             {
@@ -313,9 +307,7 @@ public string ProxyServer
             tCommandObject.Password = this.Password;
             tCommandObject.Message = aStartTimeDate +"_"+aFormID ;
 
-            RDXMLResponse tResponseObject = null;
-
-            tResponseObject = this.SendCommand(tCommandObject);
+            RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
             if (tResponseObject.ResponseString == "RDListOfFormSubmissions")
             {
@@ -379,9 +371,7 @@ public string ProxyServer
             tCommandObject.UserName = this.UserName;
             tCommandObject.Password = this.Password;
 
-            RDXMLResponse tResponseObject = null;
-
-            tResponseObject = this.SendCommand(tCommandObject);
+            RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
             if (tResponseObject.ResponseString == "RDListOfJobs")
             {
@@ -453,9 +443,7 @@ public string ProxyServer
             tCommandObject.Password = this.Password;
             tCommandObject.JobID = aJobID;
 
-            RDXMLResponse tResponseObject = null;
-
-            tResponseObject = this.SendCommand(tCommandObject);
+            RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
             if (tResponseObject.ResponseString == "RDGetClicksViewsOk")
             {
@@ -500,9 +488,7 @@ public string ProxyServer
             tCommandObject.Name = aSpecialQuery;
             tCommandObject.Message = aSpecialQueryParameter;
 
-            RDXMLResponse tResponseObject = null;
-
-            tResponseObject = this.SendCommand(tCommandObject);
+            RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
             if (tResponseObject.ResponseString == "RDGetSpecialQueryOk")
             {
@@ -526,9 +512,7 @@ public string ProxyServer
             tCommandObject.Password = this.Password;
             tCommandObject.JobID = aJobID;
 
-            RDXMLResponse tResponseObject = null;
-
-            tResponseObject = this.SendCommand(tCommandObject);
+            RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
             if (tResponseObject.ResponseString == "Report retrieved successfully")
             {
@@ -575,8 +559,7 @@ public string ProxyServer
                 tCommandObject.UserEmailAddress = aMessageDefinition.FromAddress;
 
 
-                RDXMLResponse tResponseObject = new RDXMLResponse();
-                tResponseObject = this.SendCommand(tCommandObject);
+                RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
                 if (tResponseObject.ResponseString == "SpamTriggerReport")
                 {
@@ -1060,8 +1043,7 @@ public string ProxyServer
                 tCommandObject.EUVersion = this.ApplicationName;
                 tCommandObject.JobID = aJobID;
 
-                RDXMLResponse tResponseObject = new RDXMLResponse();
-                tResponseObject = this.SendCommand(tCommandObject);//could take a long time
+                RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);//could take a long time
 
                 if (tResponseObject.ResponseString == "Failed")
                 {
@@ -1095,8 +1077,7 @@ public string ProxyServer
                 tCommandObject.EUVersion = this.ApplicationName;
                 tCommandObject.JobID = aJobID;
 
-                RDXMLResponse tResponseObject = new RDXMLResponse();
-                tResponseObject = this.SendCommand(tCommandObject);
+                RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
                 if (tResponseObject.ResponseString == "Failed")
                 {
@@ -1126,8 +1107,7 @@ public string ProxyServer
                 tCommandObject.EUVersion = this.ApplicationName;
                 tCommandObject.JobID = aJobID;
 
-                RDXMLResponse tResponseObject = new RDXMLResponse();
-                tResponseObject = this.SendCommand(tCommandObject);
+                RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
                 if (tResponseObject.ResponseString == "Failed")
                 {
@@ -1154,8 +1134,7 @@ public string ProxyServer
                 tCommandObject.EUVersion = this.ApplicationName;
                 tCommandObject.JobID = aJobID;
 
-                RDXMLResponse tResponseObject = new RDXMLResponse();
-                tResponseObject = this.SendCommand(tCommandObject);
+                RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
                 if (tResponseObject.ResponseString == "Failed")
                 {
@@ -1185,8 +1164,7 @@ public string ProxyServer
                 tCommandObject.EUVersion = this.ApplicationName;
                 tCommandObject.JobID = aJobID;
 
-                RDXMLResponse tResponseObject = new RDXMLResponse();
-                tResponseObject = this.SendCommand(tCommandObject);
+                RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
 
                 if (tResponseObject.ResponseString == "RetDoNotEmailOk")
@@ -1315,8 +1293,7 @@ public string ProxyServer
                 tCommandObject.UserEmailAddress = aMessageDefinition.FromAddress;
 
 
-                RDXMLResponse tResponseObject = new RDXMLResponse();
-                tResponseObject = this.SendCommand(tCommandObject);//could take a long time
+                RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);//could take a long time
 
                 if (tResponseObject.ResponseString == "Failed")
                 {
@@ -1366,8 +1343,7 @@ public string ProxyServer
                 tCommandObject.UserEmailAddress = aFromAddress;
 
 
-                RDXMLResponse tResponseObject = new RDXMLResponse();
-                tResponseObject = this.SendCommand(tCommandObject);//could take a long time
+                RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);//could take a long time
 
                 if (tResponseObject.ResponseString == "Failed")
                 {
@@ -1519,8 +1495,7 @@ public string ProxyServer
                 tCommandObject.EUVersion = this.ApplicationName;
                 tCommandObject.JobID = aJobID;////no  jobid 'all' supported
 
-                RDXMLResponse tResponseObject = new RDXMLResponse();
-                tResponseObject = this.SendCommand(tCommandObject);
+                RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
                 if (tResponseObject.ResponseString == "Failed")
                 {
@@ -1573,8 +1548,7 @@ public string ProxyServer
                 tCommandObject.EUVersion = this.ApplicationName;
                 tCommandObject.JobID = aJobID;////no  jobid 'all' supported
 
-                RDXMLResponse tResponseObject = new RDXMLResponse();
-                tResponseObject = this.SendCommand(tCommandObject);
+                RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
                 if (tResponseObject.ResponseString == "Failed")
                 {
@@ -1629,8 +1603,7 @@ public string ProxyServer
                 tCommandObject.EUVersion = this.ApplicationName;
                 tCommandObject.JobID = aJobID;////no  jobid 'all' supported
 
-                RDXMLResponse tResponseObject = new RDXMLResponse();
-                tResponseObject = this.SendCommand(tCommandObject);
+                RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
                 if (tResponseObject.ResponseString == "TestMessageStatusResult")
                 {
@@ -1671,8 +1644,7 @@ public string ProxyServer
                 tCommandObject.RecipientList = aRecipientList;
                 tCommandObject.Message = aCategoryName;
 
-                RDXMLResponse tResponseObject = new RDXMLResponse();
-                tResponseObject = this.SendCommand(tCommandObject);
+                RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
                 if (tResponseObject.ResponseString == "RDImportContactsOk")
                 {
@@ -1710,8 +1682,7 @@ public string ProxyServer
                 tCommandObject.Password = this.Password;
                 tCommandObject.EUVersion = this.ApplicationName;
 
-                RDXMLResponse tResponseObject = new RDXMLResponse();
-                tResponseObject = this.SendCommand(tCommandObject);
+                RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
                 if (tResponseObject.ResponseString == "RDTokenCreated")
                 {
@@ -1747,9 +1718,7 @@ public string ProxyServer
 
                 this.Timeout = 120000;
 
-                RDXMLResponse tResponseObject = new RDXMLResponse();
-
-                tResponseObject = this.SendCommand(tCommandObject);
+                RDXMLResponse tResponseObject = this.SendCommand(tCommandObject);
 
                 if (tResponseObject.ResponseString == "RDCreateDomainKeyOk")
                 {
