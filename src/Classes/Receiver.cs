@@ -355,8 +355,8 @@ namespace LanviRia.Classes
             fi = FindFieldByDisplayName("Briefanrede");
             if (fi != null)
             {
-                String sNews = CurrentAddressObject.GetValue(fi) as String;
-                this.Briefanrede = sNews;
+                String sBriefanrede = CurrentAddressObject.GetValue(fi) as String;
+                this.Briefanrede = sBriefanrede;
             }
 
             // Selected fields are bound before the recipient address. The address needs

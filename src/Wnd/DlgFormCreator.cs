@@ -165,8 +165,8 @@ namespace LanviRia.Wnd
                 fields += theField.Value + "|" + theField.Text + ";";
             }
 
-            AlnedexBrowser theAlnedexExplorer = new AlnedexBrowser();
-            theAlnedexExplorer.CreateForm(heading, fields);
+            AlnedexBrowser theAlnedexBrowser = new AlnedexBrowser();
+            theAlnedexBrowser.CreateForm(heading, fields);
             return true;
         }
 

@@ -102,7 +102,7 @@ namespace LanviRia.Wnd {
             this.BBuildBeschwerdeKeyword.Text = "...";
             this.BBuildBeschwerdeKeyword.UseVisualStyleBackColor = true;
             this.BBuildBeschwerdeKeyword.Visible = false;
-            this.BBuildBeschwerdeKeyword.Click += new System.EventHandler(this.BBuildFailureKeyword_Click);
+            this.BBuildBeschwerdeKeyword.Click += new System.EventHandler(this.BBuildBeschwerdeKeyword_Click);
             // 
             // BBuildAbmeldungsKeyword
             // 
@@ -113,7 +113,7 @@ namespace LanviRia.Wnd {
             this.BBuildAbmeldungsKeyword.Text = "...";
             this.BBuildAbmeldungsKeyword.UseVisualStyleBackColor = true;
             this.BBuildAbmeldungsKeyword.Visible = false;
-            this.BBuildAbmeldungsKeyword.Click += new System.EventHandler(this.BBuildSuccessKeyword_Click);
+            this.BBuildAbmeldungsKeyword.Click += new System.EventHandler(this.BBuildAbmeldungsKeyword_Click);
             // 
             // EBeschwerdeKeyword
             // 
@@ -246,7 +246,7 @@ namespace LanviRia.Wnd {
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Abmeldungen importieren";
-            this.Load += new System.EventHandler(this.DlgErgebnisImport_Load);
+            this.Load += new System.EventHandler(this.DlgRemovalImport_Load);
             this.PImportSettings.ResumeLayout(false);
             this.PImportSettings.PerformLayout();
             this.PImportProgress.ResumeLayout(false);

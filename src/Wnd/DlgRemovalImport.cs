@@ -264,7 +264,7 @@ namespace LanviRia.Wnd {
     /// <param name="sender"></param>
     /// <param name="e"></param>
 
-    private void DlgErgebnisImport_Load(object sender, EventArgs e) {
+    private void DlgRemovalImport_Load(object sender, EventArgs e) {
 
       // ---------------------------------- Preset GUI elements  ---------------------
 
@@ -351,12 +351,12 @@ namespace LanviRia.Wnd {
     }
 
     /// <summary>
-    /// Handles the '...' button for the success keywords
+    /// Handles the '...' button for the unsubscribe keyword
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>
 
-    private void BBuildSuccessKeyword_Click(object sender, EventArgs e) {
+    private void BBuildAbmeldungsKeyword_Click(object sender, EventArgs e) {
 
       // ---------------------------------- Let user define a keyword combining different status fields ---------------------
       try {
@@ -375,12 +375,12 @@ namespace LanviRia.Wnd {
     }
 
     /// <summary>
-    /// Handles the '...' button for the failure keywords
+    /// Handles the '...' button for the complaint keyword
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>
 
-    private void BBuildFailureKeyword_Click(object sender, EventArgs e) {
+    private void BBuildBeschwerdeKeyword_Click(object sender, EventArgs e) {
 
       // ---------------------------------- Let user define a keyword combining different status fields ---------------------
       try {
