@@ -138,7 +138,7 @@ namespace LanviRia.Classes
             else
             {
                 i++;
-                IsEOF = i > AddressList.Count - 1 || i == -1;
+                IsEOF = i > AddressList.Count - 1;
                 if (!IsEOF)
                 {
                     CurrentAddressID = AddressList[i];
